@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public class NamuGreen : Namu
+{
+    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("00FF00FF");
+    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("00FF00FF");
+    
+
+    protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
+    {
+        int SpecialTurn = 0;
+        var cristalArray = new List<Cristal>();
+        foreach (Cristal cristal in hero.GetComponentInParent<Player>().GetComponentInChildren<CristalManager>().cristals)
+        {
+            if (cristal != null)
+            {
+                cristalArray.Add(cristal);
+            }
+        }
+        cristalArray = cristalArray.OrderBy(c => GameManager.Random.Next()).ToList();
+        SpecialTurn = Mathf.CeilToInt((SpecialPoints > 1 ? 6 : 4) * GetMultiplier());
+        foreach (var cristal in cristalArray.Take(SpecialTurn))
+        {
+            cristal.isBlocked = 2;
+            if (IsAbove75())
+            {
+                cristal.isDowngraded = true;
+            }
+            GameObject effect = PrefabManager.Instantiate("Prefabs/Heroes/TtalgiNamuCristalSpecial", cristal.transform.position, Quaternion.identity);
+            effect.GetComponentInChildren<SpriteRenderer>().sortingLayerID = cristal.GetComponentInChildren<SpriteRenderer>().sortingLayerID;
+            effect.name = "NamuGreenSpecial";
+            effect.transform.parent = cristal.transform;
+            effect.transform.localPosition = 0.1f * Vector3.back;
+            effect.SetActive(false);
+        }
+        if (_player.name == "Player1")
+        {
+            GreenEffectAlert.Current().SetText(Translator.Get("[NamuGreenEffect]"));
+        }
+        else
+        {
+            GreenEffectAlert.Current().SetText(Translator.Get("[NamuGreenEffectMe]"));
+        }
+        StartCoroutine(AnimateSpecial(() =>
+        {
+            StartCoroutine(EndsAttack());
+        }));
+    }
+}

@@ -1,0 +1,59 @@
+using System.Linq;
+using UnityEngine;
+
+public class ConKhiYellow : ConKhi
+{
+	protected override Color? AttackColor => CustomColorUtility.Parse("FFFF00FF");
+
+	protected override Color? HeroColor => CustomColorUtility.Parse("FFFF00FF");
+
+	protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
+	{
+		StartCoroutine(AnimateSpecial(delegate
+		{
+			Player componentInParent = GetComponentInParent<Player>();
+			Transform transform = componentInParent.transform.Find("Dragon");
+			if (!IsAbove100())
+			{
+				componentInParent.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiYellowHeal", componentInParent);
+			}
+			GameObject obj = componentInParent.transform.Find("ConKhiYellowHeal")?.gameObject;
+			GameObject original = obj;
+			if (original == null)
+			{
+				original = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", transform.position, Quaternion.identity);
+				original.name = "ConKhiYellowHeal";
+				original.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
+				original.transform.parent = componentInParent.transform;
+				original.transform.localRotation = transform.localRotation;
+			}
+			float amount = Mathf.Ceil(0.1f * SpecialPoints * Power);
+			Proc<Player> poison = new Proc<Player>
+			{
+				CallBack = delegate(Player p)
+				{
+					p.Heal(amount, false);
+					if (IsAbove75())
+					{
+						p.AddPower(5f);
+					}
+				},
+				Removed = delegate(Player p)
+				{
+					if (!p.procs.Any((Proc<Player> x) => x.Name == "ConKhiYellowHeal" && x.Duration > 0))
+					{
+						GameObject gameObject2 = this.transform.Find("ConKhiYellowHeal")?.gameObject;
+						if (gameObject2 != null)
+						{
+							gameObject2.DestroySelf();
+						}
+					}
+				},
+				Name = "ConKhiYellowHeal",
+				Duration = 3 + GetAdditionalDuration()
+			};
+			componentInParent.procs.Add(poison);
+			StartCoroutine(EndsAttack());
+		}));
+	}
+}

@@ -1,0 +1,7 @@
+public class PurpleShieldItem : WhiteShieldItem
+{
+    protected override GameManager.TYPE Type
+    {
+        get { return GameManager.TYPE.Purple; }
+    }
+}

@@ -1,0 +1,7 @@
+public class YellowShieldItem : WhiteShieldItem
+{
+    protected override GameManager.TYPE Type
+    {
+        get { return GameManager.TYPE.Yellow; }
+    }
+}

@@ -1,0 +1,5 @@
+public class HubAction
+{
+    public string Name { get; set; }
+    public object Param { get; set; }
+}

@@ -1,0 +1,5 @@
+public class JsonHero
+{
+    public int Id;
+    public int[] Talents;
+}
