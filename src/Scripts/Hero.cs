@@ -194,7 +194,7 @@ public class Hero : MonoBehaviour
         }
         _hasChanged = true;
     }
-    public void AddPower(float p, float health, float damage)
+    public void AddPower(float p, float health = 0, float damage = 0)
     {
         SoundEffectsManager.Current().Play("bouboules absobtion");
         rawPower += p;

@@ -693,6 +693,12 @@ public class PlayerData
         }
     }
 
+    public void Save()
+    {
+        PlayerPrefs.SetString(PlayerInfo.PrefsKey, JsonConvert.SerializeObject(this));
+        PlayerPrefs.Save();
+    }
+
     public PlayerData Clone()
     {
         var json = JsonConvert.SerializeObject(this);

@@ -19,6 +19,9 @@ public static class PrefabManager
 		return Object.Instantiate(_dictionary[resourcePath] as T);
 	}
 
+	public static GameObject Instantiate(string resourcePath) => Instantiate<GameObject>(resourcePath);
+	public static GameObject Instantiate(string resourcePath, Vector3 position, Quaternion rotation) => Instantiate<GameObject>(resourcePath, position, rotation);
+
 	public static T Instantiate<T>(string resourcePath, Transform parent) where T : Object
 	{
 		if (!_dictionary.ContainsKey(resourcePath))

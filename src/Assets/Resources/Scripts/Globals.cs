@@ -4,7 +4,7 @@ public static class Globals
 {
     public static string SERVER_BASE_URL = "https://game-server.example/";
 
-    public static string GetValueString(int value, bool up)
+    public static string GetValueString(int value, bool up = false)
     {
         if (value > 1000000)
         {

@@ -13,7 +13,8 @@ public class GameManager : MonoBehaviour {
         Attacking,
         New_Turn,
         Playing,
-        End_Of_Turn
+        End_Of_Turn,
+        Waiting = Init, None = Init, New_Game = Init
     }
     public enum TYPE {
         Red, Blue, Green, Yellow,

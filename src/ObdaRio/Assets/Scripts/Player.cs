@@ -14,7 +14,8 @@ public class Player : MonoBehaviour
         Busy,
         Ready,
         MovingCristal,
-        MovingHero
+        MovingHero,
+        None = Busy, Waiting = Busy
     }
 
     public STATE state;

@@ -11,7 +11,7 @@ public class NamuYellow : Namu
     {
         StartCoroutine(
             AnimateSpecial(
-               action: () =>
+               callback: () =>
                {
                    StartCoroutine(
                        DisplayHealingEffect(
