@@ -15,6 +15,7 @@ namespace CristalWar.UnityPlayer
             EngineHost.RegisterScene("1PlayerTraining", Match);
             RegisterPreloadPrefabs();
             RegisterHomePrefabs();
+            RegisterShopPrefabs();
             RegisterMatchPrefabs();
             RegisterHeroSelectionPrefabs();
         }
