@@ -138,7 +138,8 @@ namespace CristalWar.UnityPlayer
             }
             if (method == null) throw new ArgumentException($"no method {parts[1]} taking {args.Length} argument(s)");
             var parameters = method.GetParameters();
-            var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
+                : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : throw new FormatException($"{p.Name} missing")).ToArray();
             try
             {
                 method.Invoke(component, values);
