@@ -110,7 +110,7 @@ public class InventoryManager : MonoBehaviour
         validationButton.Find("Image").gameObject.SetActive(false);
 
         var distinctBag = _tempBag.GroupBy(i => i.Id).ToArray();
-        if (_selectedItem.Id != 43 && !distinctBag.Select(x => x.Key).Contains(_selectedItem.Id) && distinctBag.Count() >= PlayerInfo.PlayerData.BagSize)
+        if (_selectedItem.Id != 43 && !distinctBag.Select(x => x.Key).Contains(_selectedItem.Id) && distinctBag.Count() >= bagManager.MyBagSize)
         {
             alertTool.Display(Translator.Get("[BagIsFull]"));
         }
