@@ -33,7 +33,7 @@ public class DragonSheet : MonoBehaviour
     {
         SoundEffectsManager.Current().Play("talents selection");
         _selectedPower = null;
-        _selectedColor = PlayerInfo.PlayerData.AllDragonsColor[id];
+        _selectedColor = PlayerInfo.PlayerData.AllDragonsColor[id - 1];
 
         this.SetColor();
         unlockButton.interactable = !_selectedColor.IsActive;
