@@ -11,7 +11,7 @@ public class CristalTypeSwitch : MonoBehaviour
         LoadImage();
     }
 
-    private void SwitchType()
+    public void SwitchType()
     {
         if (PlayerInfo.PlayerData.CristalSkinType == "Eggs")
             PlayerInfo.PlayerData.CristalSkinType = "Gems";
