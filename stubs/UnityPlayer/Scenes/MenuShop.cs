@@ -8,11 +8,11 @@ namespace CristalWar.UnityPlayer
 {
     public static partial class Scenes
     {
-        // On "Static Canvas": InventoryManager, QuestManagerNew, Purchaser, the "Money" and the quests' "Exclamation";
+        // On "Static Canvas": InventoryManager, QuestManagerNew, Purchaser and the quests' "Exclamation" (the "Money" is the home's);
         // the items page holds "Merchant" (one "Item {id}" each) and "Bag" (slots "1".."18"); the chest is on "Dynamic Canvas".
         private static void ShopScreen(Transform staticCanvas, Transform dynamicCanvas, RectTransform[] pages, RectTransform[] teamPages)
         {
-            var money = Build.Text("Money", staticCanvas).gameObject.AddComponent<MoneyManager>();
+            var money = staticCanvas.Find("Money").GetComponent<MoneyManager>();
             var alert = dynamicCanvas.Find("AlertTool").GetComponent<AlertTool>();
             var items = teamPages[3];
 
