@@ -184,7 +184,7 @@ public class CristalManager : MonoBehaviour
 
         if (burnedCristal.Any())
         {
-            this.StartCoroutine(this.BurnCristals(burnedCristal));
+            this.StartCoroutine(this.BurnCristals(burnedCristal, callback));
         }
         else
         {
@@ -192,7 +192,7 @@ public class CristalManager : MonoBehaviour
         }
     }
 
-    private IEnumerator BurnCristals(List<Cristal> destroyedCristals)
+    private IEnumerator BurnCristals(List<Cristal> destroyedCristals, Action callback)
     {
         yield return new WaitForSeconds(0.3f);
         foreach (var cristal in destroyedCristals)
@@ -208,6 +208,10 @@ public class CristalManager : MonoBehaviour
         if (newRows.Any() || newCols.Any())
         {
             this.StartCoroutine(this.CheckMatches(newRows.Distinct(), newCols.Distinct()));
+        }
+        else
+        {
+            callback?.Invoke();
         }
     }
 

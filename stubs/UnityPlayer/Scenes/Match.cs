@@ -107,7 +107,8 @@ namespace CristalWar.UnityPlayer
             board.transform.localPosition = new Vector3(3.6f, 3.6f, 0);
             board.rows = board.columns = 7;
             board.cristalPrefabs = new Cristal[0];
-            board.destructionDuration = board.fallDuration = 0.5f;
+            board.destructionDuration = 0.5f;
+            board.fallDuration = 0.52f;
             board.cheer = cheer;
             var heroes = Build.Go("HeroManager", root, ai ? typeof(AIHeroManager) : typeof(HeroManager)).transform;
             foreach (var line in Enumerable.Range(0, 4))

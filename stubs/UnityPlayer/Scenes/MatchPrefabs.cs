@@ -22,7 +22,7 @@ namespace CristalWar.UnityPlayer
                     {
                         var cristal = Build.Go(type + "Cristal", null, typeof(Cristal), typeof(BoxCollider2D));
                         cristal.GetComponent<Cristal>().Type = type;
-                        Build.Go("Sprite", Build.Go("Move", cristal.transform, typeof(Animator)).transform, typeof(Animator), typeof(SpriteRenderer));
+                        Build.Go("Sprite", Build.Go("Move", cristal.transform, typeof(Animator), typeof(CristalClip)).transform, typeof(Animator), typeof(SpriteRenderer));
                         return cristal;
                     });
                 }
@@ -92,7 +92,7 @@ namespace CristalWar.UnityPlayer
             var life = Build.Go("Life", body.transform, typeof(BarManager));
             Build.Go("Fill", life.transform, typeof(SpriteRenderer));
             life.GetComponent<BarManager>().textMeshes = new[] { Build.Go("Value", life.transform, typeof(TextMesh)).GetComponent<TextMesh>() };
-            Build.Go("Power", body.transform, typeof(TextMesh));
+            Build.Go("Text", Build.Go("Power", body.transform).transform, typeof(TextMesh));
             Build.Go("ghost", Build.Go("Character", body.transform, typeof(Animator)).transform, typeof(SpriteRenderer));
             Build.Go("HeroMaxEffect", body.transform, typeof(SpriteRenderer));
             Build.Go("HeroHealEffect", body.transform, typeof(SpriteRenderer));
@@ -122,6 +122,34 @@ namespace CristalWar.UnityPlayer
             xp._xpLabel = Build.Text("XP", xp.transform);
             xp._levelUp = Build.Inactive(Build.Ui("Level Up", xp.transform));
             return xp.gameObject;
+        }
+    }
+
+    // Stands in for the cristal's movement clips: the last pose of "Gauche", "Droite", "Haut", "Bas" (one cell)
+    // and "Chute" ("DureeChute" cells down), which Cristal.ResetCristal copies onto the cristal before Rebind
+    // puts this child back.
+    public class CristalClip : MonoBehaviour
+    {
+        private int _read;
+        private float _cells;
+
+        private void Update()
+        {
+            var calls = EngineHost.AnimatorCalls(GetComponent<Animator>());
+            for (; _read < calls.Count; _read++)
+            {
+                var call = calls[_read].Split(' ');
+                switch (call.Last())
+                {
+                    case "Gauche": transform.localPosition = new Vector3(-1.2f, 0); break;
+                    case "Droite": transform.localPosition = new Vector3(1.2f, 0); break;
+                    case "Haut": transform.localPosition = new Vector3(0, 1.2f); break;
+                    case "Bas": transform.localPosition = new Vector3(0, -1.2f); break;
+                    case "Chute": transform.localPosition = new Vector3(0, -1.2f * _cells); break;
+                    case "Rebind": transform.localPosition = Vector3.zero; break;
+                    default: _cells = float.Parse(call.Last()); break;
+                }
+            }
         }
     }
 }
