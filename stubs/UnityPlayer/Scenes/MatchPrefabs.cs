@@ -27,7 +27,7 @@ namespace CristalWar.UnityPlayer
                     });
                 }
             }
-            Prefab("GameCristals/CristalEnergy", g => g.GetComponent<GravityManager>().attractionMagnitude = 20,
+            Prefab("GameCristals/CristalEnergy", g => g.GetComponent<GravityManager>().attractionMagnitude = 60,
                 typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(GravityManager));
             foreach (var name in HeroNames)
             {
