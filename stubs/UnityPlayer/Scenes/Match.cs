@@ -108,6 +108,7 @@ namespace CristalWar.UnityPlayer
             board.rows = board.columns = 7;
             board.cristalPrefabs = new Cristal[0];
             board.destructionDuration = 0.5f;
+            // a little longer than Cristal.FallFrom's 0.5 s, so the fallen cristals have settled when the board is checked
             board.fallDuration = 0.52f;
             board.cheer = cheer;
             var heroes = Build.Go("HeroManager", root, ai ? typeof(AIHeroManager) : typeof(HeroManager)).transform;

@@ -38,7 +38,7 @@ namespace CristalWar.UnityPlayer
             {
                 Prefab("Heroes/" + name, g => g.GetComponent<MoveManager>().Speed = 0.05f, typeof(TextMesh), typeof(MoveManager));
             }
-            foreach (var name in new[] { "Borac rebound", "MistriDrone", "MistriDroneAttack" })
+            foreach (var name in new[] { "Borac rebound", "MistriDroneAttack" })
             {
                 Prefab("Heroes/" + name, g => g.GetComponent<MoveManager>().Speed = 0.2f, typeof(SpriteRenderer), typeof(MoveManager));
             }
