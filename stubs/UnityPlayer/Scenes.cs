@@ -17,6 +17,7 @@ namespace CristalWar.UnityPlayer
             RegisterHomePrefabs();
             RegisterShopPrefabs();
             RegisterMatchPrefabs();
+            RegisterTutorialPrefabs();
             RegisterHeroSelectionPrefabs();
         }
     }

@@ -86,6 +86,7 @@ namespace CristalWar.UnityPlayer
             Build.Text("Hint", Build.Ui("Background", hints.transform, typeof(Image)).transform);
             Build.Text("GreenEffectAlert", dynamicCanvas).gameObject.AddComponent<Animator>().gameObject.AddComponent<GreenEffectAlert>();
             Build.Inactive(Build.Ui("Network Panel", dynamicCanvas));
+            MatchTutorial(dynamicCanvas);
             dynamicCanvas.gameObject.AddComponent<ExceptionHandler>();
             var error = Build.Inactive(Build.Ui("Error Panel", dynamicCanvas));
             Build.Text("ErrorCode", Build.Ui("Planche", Build.Ui("Planche haut", Build.Ui("Content", error.transform).transform).transform).transform);
