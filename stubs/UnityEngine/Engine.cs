@@ -365,6 +365,8 @@ namespace UnityEngine
             catch (Exception ex) { LogException(ex); }
             finally { deferDepth--; }
             foreach (var g in roots.ToArray()) Activate(g);
+            foreach (var d in doomed.Where(d => d.at == double.MinValue).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
+            live.RemoveAll(c => c.destroyed);
             SceneManager.RaiseLoaded(name);
         }
 
