@@ -176,6 +176,8 @@ namespace UnityEngine
             Phase(list, Msg.FixedUpdate);
             foreach (var c in list) if (c is Rigidbody2D body && Runs(body)) body.Step();
             Phase(list, Msg.Update);
+            // timed Destroys due now go before the coroutines that wait as long (the match destroys, then collapses)
+            foreach (var d in doomed.Where(d => d.at > double.MinValue && d.at <= time + 1e-6).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
             RunRoutines(false);
             Phase(list, Msg.LateUpdate);
             Phase(list, Msg.OnGUI);
