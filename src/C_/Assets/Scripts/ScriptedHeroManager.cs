@@ -1,11 +1,30 @@
+using System.Linq;
 using UnityEngine;
 
-// The tutorial's heroes: while the tutorial waits for a hero swap (expectedStartHero/expectedEndHero)
-// only that swap is let through.
+// The tutorial's heroes: the team its scripted boards are written for (hero ids by line; in the second tutorial
+// the player's line 1 starts dead, for the feather to bring back), and while the tutorial waits for a hero swap
+// (expectedStartHero/expectedEndHero) only that swap is let through.
 public class ScriptedHeroManager : HeroManager
 {
     public Hero expectedStartHero;
     public Hero expectedEndHero;
+
+    public override void InitializeHeroes(ref HeroData[] selectedHeroes)
+    {
+        var secondPlayer1 = AIManager.TutorialLevel == 2 && player.name == "Player1";
+        var ids = player.name == "Player2" ? new[] { 1, 2, 5, 4 } : secondPlayer1 ? new[] { 1, 3, 5, 4 } : new[] { 1, 2, 3, 4 };
+        var levels = selectedHeroes.Select(h => h.Level).ToArray();
+        selectedHeroes = ids.Select(id => PlayerInfo.PlayerData.AllHeroes.First(h => h.Id == id).Clone()).ToArray();
+        for (int i = 0; i < levels.Length; i++)
+        {
+            selectedHeroes[i].Level = levels[i];
+        }
+        if (secondPlayer1)
+        {
+            selectedHeroes[1].StartingHealth = 0;
+        }
+        base.InitializeHeroes(ref selectedHeroes);
+    }
 
     public void ShowHand()
     {
