@@ -17,7 +17,7 @@ public class TutorialGameManager : ScriptedGameManager
     {
         switch (step)
         {
-            case 0:
+            default:
                 step++;
                 GameState = GAME_STATE.Playing;
                 break;
