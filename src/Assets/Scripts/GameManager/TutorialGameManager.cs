@@ -740,6 +740,7 @@ public class TutorialGameManager : ScriptedGameManager
                         {
                             _scriptedCristalManager1.expectedStartCristal = null;
                             _scriptedCristalManager1.expectedEndCristal = null;
+                            GameManager.ActivePlayer.AddPower(GameManager.ActivePlayer.maxPower);
                             step++;
                         }
                         break;
