@@ -320,7 +320,7 @@ public class Tutorial2GameManager : ScriptedGameManager
                         step++;
                         break;
                     case 42:
-                        Navigation.Current().LoadFirst();
+                        Navigation.Current().LoadHome();
                         break;
                     default:
                         base.Update();
