@@ -1,4 +1,6 @@
 using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // J11: the hero selection scene; J14: the local two-player match
@@ -52,5 +54,51 @@ public class GuestTests : PlayerTest
 
         Run($"call {Canvas} ButtonHandler.LoadPreviousLevel", "wait 1");
         Assert.Equal("MenuPrincipal", Scene);
+    }
+
+    private const string Selection = "\"Static Canvas/Selection\"";
+    private const string Versus = "\"Static Canvas/Menu/0 Play/Play/Description\"";
+
+    // Home with two items in the bag, the host's equipped; the local match chosen on the versus page
+    // (action 17 with items, 18 without), the host's team kept
+    private void LocalMatchToGuestSelection(int action)
+    {
+        StartServer();
+        var data = PlayerInfo.PlayerData;
+        data.Name = "Aria";
+        data.MyBag.AddRange(data.AllItems.Where(i => i.PrefabName == "RedShieldItem" || i.PrefabName == "BlueMissileItem"));
+        data.SelectedItem = data.MyBag[0];
+        CristalWar.UnityPlayer.Build.KeptObjects();
+        Load("MenuPrincipal");
+        Run($"call {Versus} MenuActionHandler.SelectAction 6", "click \"Static Canvas/Menu/0 Play/Play/OK\"",
+            $"call {Versus} MenuActionHandler.SelectAction {action}", "click \"Static Canvas/Menu/0 Play/Play/OK\"", "wait 6",
+            "click \"Static Canvas/Selection/Next\"", "wait 6");
+        Assert.True(SelectionPerso.IsGuest);
+        Assert.Equal("Guest", Find<Text>("Static Canvas/Selection/pseudo").text);
+    }
+
+    // SelectionnerPerso1..4: the guest's team is static, so every slot is set
+    private void GuestTeam(params int[] ids) => Run(ids.Select((id, i) => $"call {Selection} SelectionPerso.SelectionnerPerso{i + 1} {id}").ToArray());
+
+    private static GameManager Game => Find<GameManager>("Game");
+
+    private static string[] Parts(Player player) => player.GetComponents<Component>().Skip(1).Select(c => c.GetType().Name)
+        .Concat(player.heroManager.Getheroes().Select(h => h.GetType().Name)).ToArray();
+
+    [Fact]
+    public void Without_items_nobody_has_one_and_an_incomplete_guest_team_cannot_go_on()
+    {
+        LocalMatchToGuestSelection(18);
+        Assert.True(Find<BagManager>("Static Canvas/Bag").blockItems.activeSelf);
+        GuestTeam(1, 2, 3, 4);
+        GuestTeam(4); // Con Khi (red) in slot 1 empties slot 4, the other red
+        Run("click \"Static Canvas/Selection/Next\"", "wait 1");
+        Assert.Equal(new[] { 4, 2, 3, -1 }, GuestPlayer.GuestTeamHeroIds);
+        Assert.Equal(Translator.Get("[IncompleteTeam]"), Find<Text>("Dynamic Canvas/AlertTool/Message").text);
+        Assert.Equal("TestSelectionEquipe", Scene);
+
+        Run($"call {Selection} SelectionPerso.SelectionnerPerso4 5", "click \"Static Canvas/Selection/Next\"", "wait 8");
+        Assert.Equal(new[] { "GuestPlayer", "DragonBomb", "ConKhiRed", "KahinaBlue", "MistriYellow", "NamuGreen" }, Parts(Game.Player2));
+        Assert.Equal(new[] { "Player", "DragonBomb", "BoracPurple", "KahinaBlue", "MistriYellow", "ConKhiRed" }, Parts(Game.Player1));
     }
 }
