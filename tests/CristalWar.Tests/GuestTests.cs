@@ -82,8 +82,47 @@ public class GuestTests : PlayerTest
 
     private static GameManager Game => Find<GameManager>("Game");
 
+    private static string InfoText => Find<Text>("Dynamic Canvas/Info Panel/Text").text;
+
     private static string[] Parts(Player player) => player.GetComponents<Component>().Skip(1).Select(c => c.GetType().Name)
         .Concat(player.heroManager.Getheroes().Select(h => h.GetType().Name)).ToArray();
+
+    [Fact]
+    public void J14_the_guests_choices_make_player2_and_each_turn_waits_for_the_info_panel()
+    {
+        PlayerInfo.PlayerData.AllDragonsPower[2].IsActive = PlayerInfo.PlayerData.AllDragonsColor[2].IsActive = true;
+        LocalMatchToGuestSelection(17);
+        GuestTeam(5, 2, 3, 4);
+        Run("click \"Static Canvas/Selection/Colours/Button 3\"",
+            "click \"Static Canvas/Selection/Powers/Button 3\"", "call \"Static Canvas/Bag\" BagManager.SelectItem 1",
+            "click \"Static Canvas/Equip\"", "click \"Static Canvas/Selection/Next\"", "wait 8");
+
+        Assert.Equal("1PlayerTraining", Scene);
+        Assert.Equal(new[] { "GuestPlayer", "Ubiquity", "BlueMissileItem", "NamuGreen", "KahinaBlue", "MistriYellow", "ConKhiRed" }, Parts(Game.Player2));
+        Assert.Equal(new[] { "Player", "DragonBomb", "RedShieldItem", "BoracPurple", "KahinaBlue", "MistriYellow", "ConKhiRed" }, Parts(Game.Player1));
+        ColorUtility.TryParseHtmlString(PlayerInfo.PlayerData.AllDragonsColor[2].Colors[0], out var blue);
+        Assert.Equal(blue, Game.Player2.transform.Find("Dragon").GetComponentInChildren<MeshColorParent>().color);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, PlayerInfo.PlayerData.TeamHeroIds);
+        Assert.Equal(1, PlayerInfo.PlayerData.SelectedDragonPower.Id);
+
+        Assert.Equal("Aria", InfoText);
+        Assert.Equal(GameManager.GAME_STATE.Busy, Game.GameState);
+        Assert.Equal(Player.STATE.Busy, Game.Player1.state);
+        Run("call Game GameManager.StartNewTurn", "wait 2");
+        Assert.Same(Game.Player1, GameManager.ActivePlayer);
+        Assert.Equal(Player.STATE.Ready, Game.Player1.state);
+
+        for (int swaps = 0; swaps < 6 && InfoText != "Guest"; swaps++)
+        {
+            Run("drag 0 0 1.2 0", "wait 6"); // three actions, or four after a combo
+        }
+        Assert.Equal("Guest", InfoText);
+        Assert.Equal(Player.STATE.Busy, Game.Player2.state);
+        Run("call Game GameManager.StartNewTurn", "wait 2");
+        Assert.Same(Game.Player2, GameManager.ActivePlayer);
+        Assert.Equal(Player.STATE.Ready, Game.Player2.state);
+        Assert.DoesNotContain("[exception]", Output.ToString());
+    }
 
     [Fact]
     public void Without_items_nobody_has_one_and_an_incomplete_guest_team_cannot_go_on()

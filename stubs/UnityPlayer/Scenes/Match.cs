@@ -66,7 +66,7 @@ namespace CristalWar.UnityPlayer
             Build.Button("No", secondChance, "[no]", victory.GetComponent<VictoryPanel>().DisplayPanel);
             manager.victoryPanel = victory;
             Build.Button("Quit", timer.menuPanel.transform, "[Quit]", () => handler.QuitMatch(false));
-            manager.infoPanel = Build.Inactive(Build.Ui("Info Panel", dynamicCanvas));
+            manager.infoPanel = Build.Ui("Info Panel", dynamicCanvas);
             Build.Text("Text", manager.infoPanel.transform);
 
             var quests = Build.Ui("Quests", dynamicCanvas, typeof(QuestDisplayer)).GetComponent<QuestDisplayer>();

@@ -40,7 +40,7 @@ public class Navigation : MonoBehaviour
 	public void LoadCurrent() { StartCoroutine(Load(_scenes[_currentIndex])); }
 	public void LoadNext() { StartCoroutine(Load(_scenes[++_currentIndex])); }
 	public void LoadPrevious() { StartCoroutine(Load(_scenes[--_currentIndex])); }
-	public void LoadHome() { StartCoroutine(Load(SCENE.Home)); }
+	public void LoadHome() { _currentIndex = 0; StartCoroutine(Load(SCENE.Home)); }
 
 	void InitializeAll()
 	{
