@@ -94,7 +94,7 @@ public class NetworkGameManager : GameManager
         var dynamicCanvas = GameObject.Find("Dynamic Canvas").transform;
         var networkPanelTransform = dynamicCanvas.Find("Network Panel");
         _panel = networkPanelTransform.GetComponent<DescendingMenuHandler>();
-        _networkText = _panel.transform.Find("Content").Find("Planche haut").GetComponentInChildren<Text>();
+        _networkText = _panel.transform.Find("Content").Find("Planche haut").GetComponentInChildren<Text>(true);
 
         IsNetworkListening = true;
         base.Start();

@@ -94,6 +94,7 @@ namespace CristalWar.UnityPlayer
             Build.Inactive(Build.Go("Forest", backgrounds.transform, typeof(Background)));
             Build.Inactive(Build.Go("Volcano", backgrounds.transform, typeof(Background)));
             Build.Go("Network", null, typeof(TalkingHub), typeof(ListeningHub), typeof(LobbyHub));
+            MatchNetwork(dynamicCanvas);
         }
 
         // A player: its board, its four heroes (placeholders HeroManager replaces), its dragon (6 coloured
