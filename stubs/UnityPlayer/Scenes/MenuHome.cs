@@ -10,7 +10,8 @@ namespace CristalWar.UnityPlayer
         // "0 Play/Play": the modes menu (0 Modes, 1 Solo, 2 Versus) with its MenuActionHandler "Description" and
         // "OK"; "2 Ranking": the arcade and PvP panels; the team sub-pages "0 Team" (MenuActionHandler, cristal
         // type), "1 Heroes" (HeroSheet), "2 Dragon" (DragonSheet); beside them Options, the money, the name,
-        // the update notice and the sync buttons. Buttons whose state the scripts set are wired as in the editor.
+        // the update notice, NetworkSync on its "Errors" and the sync buttons. Buttons whose state the scripts
+        // set are wired as in the editor.
         private static void HomeScreen(Transform staticCanvas, Transform dynamicCanvas, RectTransform[] pages, RectTransform[] teamPages)
         {
             staticCanvas.gameObject.AddComponent<MainMenuInitializer>();
@@ -24,7 +25,8 @@ namespace CristalWar.UnityPlayer
             swipe.onSwipeBottom = new SwipeEvent();
             var money = Build.Text("Money", staticCanvas).gameObject.AddComponent<MoneyManager>();
             Build.Text("Player Name", staticCanvas).gameObject.AddComponent<NameManager>();
-            Build.Text("Update", staticCanvas, "[NewVersion]").gameObject.AddComponent<VersionChecker>();
+            var version = Build.Text("Update", staticCanvas, "[NewVersion]").gameObject.AddComponent<VersionChecker>();
+            Build.Text("Errors", staticCanvas).gameObject.AddComponent<NetworkSync>().VersionChecker = version;
             var sync = Build.Ui("Sync", staticCanvas).transform;
             Build.Button("Disconnected", sync, "[wakingserver]").gameObject.tag = "SyncButtonDisconnected";
             Build.Inactive(Build.Button("Connected", sync).gameObject).tag = "SyncButtonConnected";
