@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using UnityEngine.UI;
+using Xunit;
+
+// J16-J18: online PvP against an opponent that the test plays with HTTP (as the protocol says), the bot
+// match when nobody comes, and the network test panel
+public class NetworkTests : PlayerTest
+{
+    private const string Board2 = "Game/Player2/CristalManager";
+    private static readonly HttpClient Http = new HttpClient();
+
+    // A returning player chooses "online with items" and validates the team; `opponent` runs before the match loads
+    private void Online(double joinWait = 10, int pvp = 0, string name = "Aria", Action opponent = null)
+    {
+        StartServer(joinWaitSeconds: joinWait);
+        PlayerInfo.PlayerData.Name = name;
+        PlayerInfo.PlayerData.PvPScore = pvp;
+        PlayerInfo.PlayerData.Save();
+        PlayerInfo.PlayerData = null;
+        Load("Preload");
+        Run("key", "wait 9", "call \"Static Canvas/Menu/0 Play/Play/Description\" MenuActionHandler.DoAction 15", "wait 6");
+        opponent?.Invoke();
+        Run("click \"Static Canvas/Selection/Next\"", "wait 7");
+        Assert.Equal("1PlayerTraining", Scene);
+    }
+
+    private static Task<string> Post(string path, object body) => Http.PostAsync(
+        Globals.SERVER_BASE_URL + path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"))
+        .ContinueWith(t => t.Result.Content.ReadAsStringAsync().Result);
+
+    private static string Get(string path) => Http.GetStringAsync(Globals.SERVER_BASE_URL + path).Result;
+
+    // The opponent "Bran" joins first (so moves first) with the player's own team
+    private static Task<string> Join(int pvp = 0)
+    {
+        var bran = JsonPlayer.Get("bran");
+        bran.PlayerName = "Bran";
+        bran.PvpScore = pvp;
+        return Post("play/bran/joingame", bran);
+    }
+
+    private static void Send(GameAction.ACTION action, int x1 = 0, int y1 = 0, int x2 = 0, int y2 = 0) =>
+        _ = Post("play/bran/actions", new GameAction { Action = action, XStart = x1, YStart = y1, XEnd = x2, YEnd = y2 }).Result;
+
+    [Fact]
+    public void Two_players_share_the_seed_and_each_board_replays_the_other_players_swap()
+    {
+        Task<string> join = null;
+        Online(opponent: () => join = Join());
+        var me = JsonConvert.DeserializeObject<JsonPlayer>(join.Result);
+        Assert.Equal(("Aria", true), (me.PlayerName, me.IsFirst));
+        Assert.Equal("Bran", Find<Text>("Static Canvas/Player2Name").text);
+        Assert.Equal(Get("play/bran/seed"), Get($"play/{LobbyHub.Current().GetConnectionId()}/seed"));
+
+        var board = Find<CristalManager>(Board2).cristals;
+        var (a, b) = (board[2, 3], board[2, 4]);
+        Send(GameAction.ACTION.SwitchCristals, 2, 3, 2, 4);
+        Run("wait 1");
+        Assert.Contains("Execute SwitchCristals", Output.ToString());
+        Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y));
+
+        Send(GameAction.ACTION.EndTurn);
+        Run("wait 4");
+        var mine = Find<CristalManager>("Game/Player1/CristalManager").cristals;
+        var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
+        Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
+        var sent = JsonConvert.DeserializeObject<GameAction>(Get("play/bran/actions/2"));
+        Assert.Equal((GameAction.ACTION.SwitchCristals, x, 0, x + 1, 0), (sent.Action, sent.XStart, sent.YStart, sent.XEnd, sent.YEnd));
+    }
+
+    [Fact]
+    public void An_opponent_who_quits_gives_the_win_and_the_pvp_score_of_PvpCalculator()
+    {
+        Task<string> join = null;
+        Online(pvp: 1000, opponent: () => join = Join(1500));
+        _ = join.Result;
+        Assert.Equal(975, PlayerInfo.PlayerData.PvPScore);
+        Send(GameAction.ACTION.Quit);
+        Run("wait 2");
+
+        Assert.Equal(PvpCalculator.GetNewScore(975, 1500, true), PlayerInfo.PlayerData.PvPScore);
+        Assert.Equal(1040, PlayerInfo.PlayerData.PvPScore);
+        Assert.Equal(Translator.Get("[Victory]"), Find<Text>("Dynamic Canvas/VictoryPanel/No Reward/Info Text").text);
+        Assert.Equal(1040, JsonConvert.DeserializeObject<PlayerData>(Get("api/PlayerData/" + PlayerInfo.PlayerData.UserID)).PvPScore);
+    }
+
+    [Fact]
+    public void A_server_lost_during_the_opponents_turn_shows_unreachable_in_the_network_panel()
+    {
+        Task<string> join = null;
+        Online(opponent: () => join = Join());
+        _ = join.Result;
+        Server.Stop();
+        Run("wait 2");
+        Assert.Contains(Translator.Get("[ServerUnreachable]"), Find<Text>("Dynamic Canvas/Network Panel/Content/Planche haut").text);
+        Assert.True(Find<DescendingMenuHandler>("Dynamic Canvas/Network Panel").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void A_lone_player_gets_the_bot_match_whose_loss_lowers_its_level()
+    {
+        Online(joinWait: 0.5);
+        Assert.Contains("JoinGame: launching local match", Output.ToString());
+        Assert.IsType<SimulatedPlayer>(Find<Player>("Game/Player2"));
+        Assert.False(Find<Text>("Dynamic Canvas/Network Panel/Content/Planche haut").gameObject.activeInHierarchy);
+
+        Run("call Game/Player1 Player.Damage 100000", "wait 2");
+        Assert.Equal(-1, PlayerInfo.PlayerData.NetworkLocalVersusLevel);
+        Assert.Equal(PvpCalculator.GetNewScore(-25, 0, false), PlayerInfo.PlayerData.PvPScore);
+    }
+
+    [Fact]
+    public void The_player_named_network_gets_the_test_panel_whose_notify_comes_back()
+    {
+        Online(joinWait: 0.5, name: "network");
+        Run("call \"Dynamic Canvas/Network Tester\" NetworkTester.SendNotification", "wait 2");
+        Assert.Contains("Message reçu (Test)", Find<Text>("Dynamic Canvas/Network Tester/NetworkTesterInfo").text);
+    }
+}
