@@ -14,18 +14,19 @@ public class NetworkTests : PlayerTest
     private const string Board2 = "Game/Player2/CristalManager";
     private static readonly HttpClient Http = new HttpClient();
 
-    // A returning player chooses "online with items" and validates the team; `opponent` runs before the match loads
+    // A returning player chooses "online with items" and validates the team; `opponent` joins first, before the
+    // player's many requests from the start to the match
     private void Online(double joinWait = 10, int pvp = 0, string name = "Aria", Action opponent = null)
     {
         StartServer(joinWaitSeconds: joinWait);
+        opponent?.Invoke();
         PlayerInfo.PlayerData.Name = name;
         PlayerInfo.PlayerData.PvPScore = pvp;
         PlayerInfo.PlayerData.Save();
         PlayerInfo.PlayerData = null;
         Load("Preload");
-        Run("key", "wait 9", "call \"Static Canvas/Menu/0 Play/Play/Description\" MenuActionHandler.DoAction 15", "wait 6");
-        opponent?.Invoke();
-        Run("click \"Static Canvas/Selection/Next\"", "wait 7");
+        Run("key", "wait 9", "call \"Static Canvas/Menu/0 Play/Play/Description\" MenuActionHandler.DoAction 15", "wait 6",
+            "click \"Static Canvas/Selection/Next\"", "wait 9");
         Assert.Equal("1PlayerTraining", Scene);
     }
 
