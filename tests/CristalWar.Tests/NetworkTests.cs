@@ -84,7 +84,7 @@ public class NetworkTests : PlayerTest
         Send(GameAction.ACTION.Quit);
         Run("wait 2");
 
-        Assert.Equal(PvpCalculator.GetNewScore(975, 1500, true), PlayerInfo.PlayerData.PvPScore);
+        // the win after the entry's -25: 975 + 55 + (1500 - 975) / 50
         Assert.Equal(1040, PlayerInfo.PlayerData.PvPScore);
         Assert.Equal(Translator.Get("[Victory]"), Find<Text>("Dynamic Canvas/VictoryPanel/No Reward/Info Text").text);
         Assert.Equal(1040, JsonConvert.DeserializeObject<PlayerData>(Get("api/PlayerData/" + PlayerInfo.PlayerData.UserID)).PvPScore);
@@ -112,7 +112,7 @@ public class NetworkTests : PlayerTest
 
         Run("call Game/Player1 Player.Damage 100000", "wait 2");
         Assert.Equal(-1, PlayerInfo.PlayerData.NetworkLocalVersusLevel);
-        Assert.Equal(PvpCalculator.GetNewScore(-25, 0, false), PlayerInfo.PlayerData.PvPScore);
+        Assert.Equal(0, PlayerInfo.PlayerData.PvPScore); // -25 at the entry, a loss never goes below 0
     }
 
     [Fact]
