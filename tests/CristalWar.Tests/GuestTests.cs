@@ -80,7 +80,7 @@ public class GuestTests : PlayerTest
     // SelectionnerPerso1..4: the guest's team is static, so every slot is set
     private void GuestTeam(params int[] ids) => Run(ids.Select((id, i) => $"call {Selection} SelectionPerso.SelectionnerPerso{i + 1} {id}").ToArray());
 
-    private static GameManager Game => Find<GameManager>("Game");
+    private static GameManager Game => Find<GameManager>("GameManager");
 
     private static string InfoText => Find<Text>("Dynamic Canvas/Info Panel/Text").text;
 
@@ -108,7 +108,7 @@ public class GuestTests : PlayerTest
         Assert.Equal("Aria", InfoText);
         Assert.Equal(GameManager.GAME_STATE.Busy, Game.GameState);
         Assert.Equal(Player.STATE.Busy, Game.Player1.state);
-        Run("call Game GameManager.StartNewTurn", "wait 2");
+        Run("call GameManager GameManager.StartNewTurn", "wait 2");
         Assert.Same(Game.Player1, GameManager.ActivePlayer);
         Assert.Equal(Player.STATE.Ready, Game.Player1.state);
 
@@ -118,7 +118,7 @@ public class GuestTests : PlayerTest
         }
         Assert.Equal("Guest", InfoText);
         Assert.Equal(Player.STATE.Busy, Game.Player2.state);
-        Run("call Game GameManager.StartNewTurn", "wait 2");
+        Run("call GameManager GameManager.StartNewTurn", "wait 2");
         Assert.Same(Game.Player2, GameManager.ActivePlayer);
         Assert.Equal(Player.STATE.Ready, Game.Player2.state);
         Assert.DoesNotContain("[exception]", Output.ToString());

@@ -17,7 +17,7 @@ public class MatchTests : PlayerTest
         PlayerInfo.PlayerData.LongQuests = new List<DailyQuest>();
     }
 
-    private static GameManager Game => Find<GameManager>("Game");
+    private static GameManager Game => Find<GameManager>("GameManager");
 
     private void GoToSelection(string mode = "InitializeTraining") =>
         Run("wait 1", "call \"Static Canvas\" AIManager.SetLevel 1", "call Navigation Navigation." + mode, "wait 6");
@@ -159,9 +159,9 @@ public class MatchTests : PlayerTest
     {
         PlayerInfo.PlayerData.MyBag.Add(PlayerInfo.PlayerData.AllItems.First(i => i.PrefabName == "WhitePVPotionItem"));
         StartMatch("InitializeTraining", "click \"Static Canvas/Selection/Powers/Button 2\"", "call \"Static Canvas/Bag\" BagManager.SelectItem 0", "click \"Static Canvas/Equip\"");
-        Run("call Game/Player1 Player.AddPower 49", "click \"Static Canvas/Player1Power/Button\"");
+        Run("call GameManager/Player1 Player.AddPower 49", "click \"Static Canvas/Player1Power/Button\"");
         Assert.Equal(0, Game.Player2.isPressured);
-        Run("call Game/Player1 Player.AddPower 1", "click \"Static Canvas/Player1Power/Button\"", "wait 1");
+        Run("call GameManager/Player1 Player.AddPower 1", "click \"Static Canvas/Player1Power/Button\"", "wait 1");
         Assert.Equal(1, Game.Player2.isPressured);
         Assert.Equal(0, Game.Player1.currentPower);
 

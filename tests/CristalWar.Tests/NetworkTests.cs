@@ -11,7 +11,7 @@ using Xunit;
 // match when nobody comes, and the network test panel
 public class NetworkTests : PlayerTest
 {
-    private const string Board2 = "Game/Player2/CristalManager";
+    private const string Board2 = "GameManager/Player2/CristalManager";
     private static readonly HttpClient Http = new HttpClient();
 
     // A returning player chooses "online with items" and validates the team; `opponent` joins first, before the
@@ -67,7 +67,7 @@ public class NetworkTests : PlayerTest
 
         Send(GameAction.ACTION.EndTurn);
         Run("wait 4");
-        var mine = Find<CristalManager>("Game/Player1/CristalManager").cristals;
+        var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
         var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
         Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
         var sent = JsonConvert.DeserializeObject<GameAction>(Get("play/bran/actions/2"));
@@ -107,10 +107,10 @@ public class NetworkTests : PlayerTest
     {
         Online(joinWait: 0.5);
         Assert.Contains("JoinGame: launching local match", Output.ToString());
-        Assert.IsType<SimulatedPlayer>(Find<Player>("Game/Player2"));
+        Assert.IsType<SimulatedPlayer>(Find<Player>("GameManager/Player2"));
         Assert.False(Find<Text>("Dynamic Canvas/Network Panel/Content/Planche haut").gameObject.activeInHierarchy);
 
-        Run("call Game/Player1 Player.Damage 100000", "wait 2");
+        Run("call GameManager/Player1 Player.Damage 100000", "wait 2");
         Assert.Equal(-1, PlayerInfo.PlayerData.NetworkLocalVersusLevel);
         Assert.Equal(0, PlayerInfo.PlayerData.PvPScore); // -25 at the entry, a loss never goes below 0
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity scene "1PlayerTraining" (the match), built in code (not Unity's file).
-// "Game" holds GameManager and GameInitializer, "Game/Player1" (Player) and "Game/Player2" (AIPlayer) at
+// "GameManager" holds GameManager and GameInitializer (NetworkHeroManager finds it by that name), "GameManager/Player1" (Player) and "GameManager/Player2" (AIPlayer) at
 // x = 0 and x = 20: each board's cell (x, y) stands at the player's x + 1.2 x, 1.2 y; its four heroes at
 // x - 3, y = 7.2, 4.8, 2.4, 0 (lines 0-3); its dragon at x - 7. The timer (tap to pause) is at (12, 8).
 using System.Linq;
@@ -14,7 +14,7 @@ namespace CristalWar.UnityPlayer
         {
             var dynamicCanvas = Build.Common();
             var canvas = GameObject.Find("Static Canvas").transform;
-            var game = Build.Go("Game", null, typeof(GameManager), typeof(GameInitializer));
+            var game = Build.Go("GameManager", null, typeof(GameManager), typeof(GameInitializer));
             var manager = game.GetComponent<GameManager>();
             manager.MaxActionsPerTurn = 3;
             var cheer = Build.Text("Cheer", canvas).gameObject.AddComponent<Cheer>();
