@@ -56,18 +56,6 @@ namespace CristalWar.UnityPlayer
                 Build.Go("Energy", attack.transform, typeof(SpriteRenderer));
                 return attack;
             });
-            foreach (var name in new[] { "ShortQuest", "LongQuest" })
-            {
-                EngineHost.RegisterPrefab("Prefabs/Quests/" + name, () =>
-                {
-                    var quest = Build.Ui(name, null, typeof(Image), typeof(Button), typeof(QuestElement)).GetComponent<QuestElement>();
-                    quest.description = Build.Text("Description", quest.transform);
-                    quest.stepBackground = Build.Ui("Steps", quest.transform, typeof(Image)).GetComponent<Image>();
-                    quest.stepNumber = Build.Text("Step", quest.stepBackground.transform);
-                    quest.reward = Build.Text("Reward", quest.transform);
-                    return quest.gameObject;
-                });
-            }
         }
 
         // A prefab at "Prefabs/" + path: one object with these components and field values
