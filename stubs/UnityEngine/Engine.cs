@@ -166,6 +166,14 @@ namespace UnityEngine
         static bool Runs(Component c) => !c.destroyed && c.IsEnabled && c.go.activeInHierarchy;
 
         // ---- the frame
+        // Destroys the objects whose Destroy is due (at == double.MinValue: at the end of this frame)
+        static void DestroyDue(Func<double, bool> isDue)
+        {
+            var due = doomed.Where(d => isDue(d.at)).ToList();
+            doomed.RemoveAll(d => isDue(d.at));
+            foreach (var d in due) DestroyNow(d.obj);
+        }
+
         internal static void Frame()
         {
             frame++;
@@ -177,15 +185,13 @@ namespace UnityEngine
             foreach (var c in list) if (c is Rigidbody2D body && Runs(body)) body.Step();
             Phase(list, Msg.Update);
             // timed Destroys due now go before the coroutines that wait as long (the match destroys, then collapses)
-            foreach (var d in doomed.Where(d => d.at > double.MinValue && d.at <= time + 1e-6).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
+            DestroyDue(at => at > double.MinValue && at <= time + 1e-6);
             RunRoutines(false);
             Phase(list, Msg.LateUpdate);
             Phase(list, Msg.OnGUI);
             RunRoutines(true);
 
-            var due = doomed.Where(d => d.at <= time + 1e-6).ToList();
-            doomed.RemoveAll(d => d.at <= time + 1e-6);
-            foreach (var d in due) DestroyNow(d.obj);
+            DestroyDue(at => at <= time + 1e-6);
             live.RemoveAll(c => c.destroyed);
             if (pendingScene != null)
             {
@@ -367,7 +373,7 @@ namespace UnityEngine
             catch (Exception ex) { LogException(ex); }
             finally { deferDepth--; }
             foreach (var g in roots.ToArray()) Activate(g);
-            foreach (var d in doomed.Where(d => d.at == double.MinValue).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
+            DestroyDue(at => at == double.MinValue);
             live.RemoveAll(c => c.destroyed);
             SceneManager.RaiseLoaded(name);
         }

@@ -43,9 +43,9 @@ namespace CristalWar.UnityPlayer
 
         private static RectTransform Page(GameObject menu, string name, string text)
         {
-            var page = Build.Ui(name, menu.transform, typeof(Animator));
-            Build.Text("Text", page.transform, text);
-            return (RectTransform)page.transform;
+            var page = MenuPage(menu.transform, name);
+            Build.Text("Text", page, text);
+            return page;
         }
 
         private static void RegisterPreloadPrefabs()
