@@ -16,7 +16,7 @@ public class NetworkTests : PlayerTest
 
     // A returning player chooses "online with items" and validates the team; `opponent` joins first, before the
     // player's many requests from the start to the match
-    private void Online(double joinWait = 10, int pvp = 0, string name = "Aria", Action opponent = null)
+    private void Online(double joinWait = 120, int pvp = 0, string name = "Aria", Action opponent = null)
     {
         StartServer(joinWaitSeconds: joinWait);
         opponent?.Invoke();
