@@ -97,11 +97,11 @@ namespace CristalWar.UnityPlayer
             Inactive(Ui("Panel", alert, typeof(Image)));
             Inactive(Text("attente", alert).gameObject);
 
-            var warning = Ui("WarningTool", dynamicCanvas, typeof(WarningTool));
+            var warning = Ui("WarningTool", dynamicCanvas).AddComponent<WarningTool>();
             var panel = Inactive(Ui("Panel", warning.transform, typeof(Image))).transform;
             Text("Text", panel);
-            Button("Yes", panel, "[yes]");
-            Button("No", panel, "[no]");
+            Button("Yes", panel, "[yes]", warning.Yes);
+            Button("No", panel, "[no]", warning.No);
             return dynamicCanvas;
         }
     }

@@ -19,11 +19,12 @@ public class MatchTests : PlayerTest
 
     private static GameManager Game => Find<GameManager>("GameManager");
 
-    private void GoToSelection(string mode = "InitializeTraining") =>
-        Run("wait 1", "call \"Static Canvas\" AIManager.SetLevel 1", "call Navigation Navigation." + mode, "wait 6");
+    // The mode chosen on the home's play menu and validated (10: easy training, 7: arcade)
+    private void GoToSelection(int mode = 10) => Run("wait 1", $"call \"Static Canvas/Menu/0 Play/Play/Description\" MenuActionHandler.SelectAction {mode}",
+        "click \"Static Canvas/Menu/0 Play/Play/OK\"", "wait 6");
 
     // From home to the match, with these commands on the selection screen; waits for the player's first turn
-    private void StartMatch(string mode = "InitializeTraining", params string[] onSelection)
+    private void StartMatch(int mode = 10, params string[] onSelection)
     {
         Load("MenuPrincipal");
         GoToSelection(mode);
@@ -79,13 +80,13 @@ public class MatchTests : PlayerTest
     [Fact]
     public void J10_the_team_chosen_on_the_selection_screen_enters_the_match_and_locked_ones_are_refused_outside_training()
     {
-        StartMatch("InitializeTraining", $"call {Selection} SelectionPerso.SelectionnerPerso1 6", "click \"Static Canvas/Selection/Powers/Button 2\"");
+        StartMatch(10, $"call {Selection} SelectionPerso.SelectionnerPerso1 6", "click \"Static Canvas/Selection/Powers/Button 2\"");
         Assert.IsType<BoracGreen>(Game.heroManager1.Getheroes()[0]);
         Assert.IsType<Pressure>(Game.Player1.dragonPower);
         Assert.Equal(new[] { typeof(KahinaBlue), typeof(MistriYellow), typeof(ConKhiRed) }, Game.heroManager1.Getheroes().Skip(1).Select(h => h.GetType()));
 
         Run("tap 12 8", "click \"Dynamic Canvas/Pause Menu/Quit\"", "wait 6");
-        GoToSelection("InitializeArcade");
+        GoToSelection(7);
         Run("wait 6");
         Assert.Equal(-1, PlayerInfo.PlayerData.TeamHeroIds[0]);
         Assert.Equal(1, PlayerInfo.PlayerData.SelectedDragonPower.Id);
@@ -122,7 +123,7 @@ public class MatchTests : PlayerTest
         {
             hero.Level = 100;
         }
-        StartMatch("InitializeArcade");
+        StartMatch(7);
         Assert.Equal(AIPlayer.AI_LEVEL.Easy, ((AIPlayer)Game.Player2).aiLevel);
 
         Assert.Equal(Translator.Get("[Victory]"), PlayOut());
@@ -158,7 +159,7 @@ public class MatchTests : PlayerTest
     public void The_dragon_power_fires_only_with_a_full_gauge_and_an_item_is_used_once()
     {
         PlayerInfo.PlayerData.MyBag.Add(PlayerInfo.PlayerData.AllItems.First(i => i.PrefabName == "WhitePVPotionItem"));
-        StartMatch("InitializeTraining", "click \"Static Canvas/Selection/Powers/Button 2\"", "call \"Static Canvas/Bag\" BagManager.SelectItem 0", "click \"Static Canvas/Equip\"");
+        StartMatch(10, "click \"Static Canvas/Selection/Powers/Button 2\"", "call \"Static Canvas/Bag\" BagManager.SelectItem 0", "click \"Static Canvas/Equip\"");
         Run("call GameManager/Player1 Player.AddPower 49", "click \"Static Canvas/Player1Power/Button\"");
         Assert.Equal(0, Game.Player2.isPressured);
         Run("call GameManager/Player1 Player.AddPower 1", "click \"Static Canvas/Player1Power/Button\"", "wait 1");

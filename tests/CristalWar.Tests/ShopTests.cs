@@ -8,11 +8,13 @@ using Xunit;
 // J7 the item shop and bag, J8 daily quests and the chest, J9 cristal packs and ads, on the home screen
 public class ShopTests : PlayerTest
 {
-    private const string Yes = "call \"Dynamic Canvas/WarningTool\" WarningTool.Yes";
-    private const string No = "call \"Dynamic Canvas/WarningTool\" WarningTool.No";
+    private const string Yes = "click \"Dynamic Canvas/WarningTool/Panel/Yes\"";
+    private const string No = "click \"Dynamic Canvas/WarningTool/Panel/No\"";
     private const string Quests = "Static Canvas/Menu/3 Quests";
 
     private static string Shop(string method) => "call \"Static Canvas\" InventoryManager." + method;
+
+    private static string Press(string button) => $"click \"Static Canvas/Menu/1 Team/Team/3 Items/{button}\"";
 
     private static string MoneyText => Find<Text>("Static Canvas/Money").text;
 
@@ -57,8 +59,8 @@ public class ShopTests : PlayerTest
     public void An_item_bought_and_validated_costs_its_price_goes_in_the_bag_and_once_equipped_is_the_selected_item()
     {
         OpenItems(d => d.CurrentMoney = 100);
-        Run(Shop("SelectFromMerchant 31"), Shop("Buy"), Shop("ValidateTransaction"), Yes, "wait 1",
-            Shop("SelectFromBag 0"), Shop("EquipSelected"), "wait 1");
+        Run(Shop("SelectFromMerchant 31"), Press("Buy"), Press("Validation"), Yes, "wait 1",
+            Shop("SelectFromBag 0"), Press("Equip"), "wait 1");
 
         Assert.Equal(50, Data.CurrentMoney);
         Assert.Equal(31, Data.MyBag.Single().Id);
@@ -76,20 +78,20 @@ public class ShopTests : PlayerTest
             d.MyBag = d.AllItems.Take(9).ToList();
             d.SelectedItem = d.MyBag[5];
         });
-        Run(Shop("SelectFromMerchant 31"), Shop("Buy"));
+        Run(Shop("SelectFromMerchant 31"), Press("Buy"));
         Assert.Equal(Translator.Get("[BagIsFull]"), AlertText);
         Assert.Equal("340", MoneyText);
 
-        Run(Shop("SelectFromMerchant 43"), Shop("Buy"), Shop("SelectFromMerchant 31"), Shop("Buy"));
+        Run(Shop("SelectFromMerchant 43"), Press("Buy"), Shop("SelectFromMerchant 31"), Press("Buy"));
         Assert.Equal(Translator.Get("[NotEnoughMoney]"), AlertText);
-        Run(Shop("SelectFromMerchant 36"), Shop("Buy"), Shop("SelectFromBag 5"), Shop("Sell"));
+        Run(Shop("SelectFromMerchant 36"), Press("Buy"), Shop("SelectFromBag 5"), Press("Sell"));
         Assert.Equal("32", MoneyText);
 
-        Run(Shop("ValidateTransaction"), No, "wait 1");
+        Run(Press("Validation"), No, "wait 1");
         Assert.Equal("340", MoneyText);
         Assert.Equal((340, 9, 9), (Data.CurrentMoney, Data.MyBag.Count, Data.BagSize));
 
-        Run(Shop("SelectFromBag 5"), Shop("Sell"), Shop("ValidateTransaction"), Yes, "wait 1");
+        Run(Shop("SelectFromBag 5"), Press("Sell"), Press("Validation"), Yes, "wait 1");
         Assert.Equal(357, Data.CurrentMoney);
         Assert.DoesNotContain(Data.MyBag, i => i.Id == 6);
         Assert.Null(Data.SelectedItem);

@@ -62,7 +62,9 @@ public class StartTests : PlayerTest
         Assert.Equal(2, Page);
 
         StartServer();
-        Run($"call {Menu} PreloadManager.ForceReconnect true", "wait 9");
+        Run("click \"Static Canvas/Menu/2 Unreachable/Retry\"", "wait 9");
+        Assert.Equal(5, Page);
+        Run("click \"Static Canvas/Menu/5 Ready/Play\"", "wait 6");
         Assert.Equal("MenuPrincipal", Scene);
     }
 }

@@ -11,7 +11,8 @@ namespace CristalWar.UnityPlayer
         // "OK"; "2 Ranking": the arcade and PvP panels; the team sub-pages "0 Team" (MenuActionHandler, cristal
         // type), "1 Heroes" (HeroSheet), "2 Dragon" (DragonSheet); beside them Options, the money, the name,
         // the update notice, NetworkSync on its "Errors" and the sync buttons. Buttons whose state the scripts
-        // set are wired as in the editor.
+        // set are wired as in the editor; a vertical swipe moves the home one page, a swipe right takes the
+        // play menu back to its first page.
         private static void HomeScreen(Transform staticCanvas, Transform dynamicCanvas, RectTransform[] pages, RectTransform[] teamPages)
         {
             staticCanvas.gameObject.AddComponent<MainMenuInitializer>();
@@ -19,10 +20,13 @@ namespace CristalWar.UnityPlayer
             var arcade = staticCanvas.gameObject.AddComponent<ArcadeLevelManager>();
             staticCanvas.gameObject.AddComponent<ButtonHandler>();
             var swipe = staticCanvas.gameObject.AddComponent<SwipeDetector>();
+            var home = pages[0].parent.GetComponent<VerticalSwipingMenu>();
             swipe.onSwipeRight = new SwipeEvent();
             swipe.onSwipeLeft = new SwipeEvent();
             swipe.onSwipeTop = new SwipeEvent();
             swipe.onSwipeBottom = new SwipeEvent();
+            swipe.onSwipeTop.AddListener(() => home.MoveTo(Mathf.Min(home.selectedIndex + 1, pages.Length - 1)));
+            swipe.onSwipeBottom.AddListener(() => home.MoveTo(Mathf.Max(home.selectedIndex - 1, 0)));
             var money = Build.Text("Money", staticCanvas).gameObject.AddComponent<MoneyManager>();
             Build.Text("Player Name", staticCanvas).gameObject.AddComponent<NameManager>();
             var version = Build.Text("Update", staticCanvas, "[NewVersion]").gameObject.AddComponent<VersionChecker>();
@@ -34,7 +38,9 @@ namespace CristalWar.UnityPlayer
 
             var play = Build.Ui("Play", pages[0]);
             var modes = new[] { "0 Modes", "1 Solo", "2 Versus" }.Select(n => MenuPage(play.transform, n)).ToArray();
-            play.AddComponent<HorizontalSwipingMenuPlay>().menus = modes;
+            var playMenu = play.AddComponent<HorizontalSwipingMenuPlay>();
+            playMenu.menus = modes;
+            swipe.onSwipeRight.AddListener(() => playMenu.MoveTo(0));
             Build.Inactive(Build.Ui("Flèche A", play.transform));
             Build.Inactive(Build.Ui("Flèche B", play.transform));
             MenuActions(play.transform);

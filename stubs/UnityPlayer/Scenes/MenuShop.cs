@@ -29,26 +29,27 @@ namespace CristalWar.UnityPlayer
             {
                 Build.Ui(i.ToString(), bag, typeof(Image));
             }
-            var validation = Build.Button("Validation", items, "[Confirm]").transform;
-            Build.Ui("Image", validation, typeof(Image));
+            var validation = Build.Button("Validation", items, "[Confirm]");
+            Build.Ui("Image", validation.transform, typeof(Image));
             staticCanvas.gameObject.AddComponent<InventoryManager>().With(m =>
             {
                 m.fullDescriptionText = Build.Text("Description", items);
-                m.buyButton = Build.Button("Buy", items);
-                m.deleteButton = Build.Button("Sell", items);
+                m.buyButton = Build.Button("Buy", items, null, m.Buy);
+                m.deleteButton = Build.Button("Sell", items, null, m.Sell);
                 m.merchantSelector = Build.Inactive(Build.Ui("Selector", merchant, typeof(Image))).transform;
                 m.bagSelector = Build.Inactive(Build.Ui("Selector", bag, typeof(Image))).transform;
                 m.warningTool = dynamicCanvas.Find("WarningTool").GetComponent<WarningTool>();
                 m.alertTool = alert;
                 m.moneyManager = money;
                 m.swipingMenu = teamPages[0].parent.GetComponent<HorizontalSwipingMenu>();
-                m.validationButton = validation;
+                m.validationButton = validation.transform;
+                validation.onClick.AddListener(m.ValidateTransaction);
                 m.iconBlocker = Build.Ui("Blocker", items, typeof(Image));
                 m.bagManager = bag.gameObject.AddComponent<BagManager>().With(b =>
                 {
                     b.equipped = Build.Ui("Equipped", items).transform;
-                    b.validateButton = Build.Button("Equip", items);
-                    b.unequipButton = Build.Button("Unequip", items);
+                    b.validateButton = Build.Button("Equip", items, null, m.EquipSelected);
+                    b.unequipButton = Build.Button("Unequip", items, null, b.Unequip);
                     b.description = Build.Text("Item Description", items);
                 });
             });

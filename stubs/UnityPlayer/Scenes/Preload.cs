@@ -36,7 +36,9 @@ namespace CristalWar.UnityPlayer
             Build.Ui("Name", pages[3], typeof(InputField));
             Build.Button("Next", pages[3], "[Next]", manager.MoveToLastStep);
             Build.Button("Play", pages[4], "[Play]", manager.CheckNameThenLoadHome);
+            Build.Button("Reconnect", pages[4], null, () => manager.ForceReconnect(false));
             Build.Button("Play", pages[5], "[Play]", manager.CheckNameThenLoadHome);
+            Build.Button("Tutorial", pages[5], null, () => Navigation.Current().InitializeTutorial());
             Build.Button("Update", pages[0], "[NewVersion]", manager.OpenMarket);
             Build.Text("Version", canvas).gameObject.AddComponent<VersionDisplayer>();
         }

@@ -70,6 +70,7 @@ public class MenuActionHandler : MonoBehaviour
             case 4: GetComponentInParent<HorizontalSwipingMenu>().MoveTo(3); break;                   //Items
             case 5: GetComponentInParent<HorizontalSwipingMenu>().MoveTo(1); break;                   //Solo
             case 6: GetComponentInParent<HorizontalSwipingMenu>().MoveTo(2); break;                   //Versus
+            case 7: Navigation.Current().InitializeArcade(); break;                                   //Arcade
             case 8: Navigation.Current().InitializeTutorial(); break;                                 //Tutorial
             case 10: case 11: case 12: Navigation.Current().InitializeTraining(); break;              //Training
             case 13: case 15: case 16: Navigation.Current().InitializeNetwork(actionId != 16); break;   //PvP
