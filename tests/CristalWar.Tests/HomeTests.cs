@@ -125,7 +125,7 @@ public class HomeTests : PlayerTest
         Call(Team, "HorizontalSwipingMenu.MoveTo 1");
         Call(Heroes, "HeroSheet.Get 6");
         Click(Explanation + "/planche 2/Image");
-        Call(Warning, "WarningTool.Yes");
+        Click(Warning + "/Panel/Yes");
         Assert.True(Saved.AllHeroes.Single(h => h.Id == 6).IsActive);
         Assert.Equal(200, Saved.CurrentMoney);
         Assert.Equal("1", Shown(Heroes + "/Heroes/Hero 6/Level"));
@@ -134,7 +134,7 @@ public class HomeTests : PlayerTest
         Call(Dragon, "DragonSheet.SelectPower 2");
         Click(Dragon + "/Unlock");
         Assert.Equal(Translator.Get("[NotEnoughCrist]", 500d), Shown(Warning + "/Panel/Text"));
-        Call(Warning, "WarningTool.Yes");
+        Click(Warning + "/Panel/Yes");
         Assert.Equal(4, Find<VerticalSwipingMenu>(Menu).selectedIndex);
         Assert.False(PlayerInfo.PlayerData.AllDragonsPower[1].IsActive);
         Assert.Equal(200, PlayerInfo.PlayerData.CurrentMoney);
@@ -148,7 +148,7 @@ public class HomeTests : PlayerTest
         Call(Team, "HorizontalSwipingMenu.MoveTo 2");
         Call(Dragon, "DragonSheet.SelectColor 5");
         Click(Dragon + "/Unlock");
-        Call(Warning, "WarningTool.Yes");
+        Click(Warning + "/Panel/Yes");
 
         Assert.DoesNotContain("[exception]", Output.ToString());
         Assert.True(Saved.AllDragonsColor[4].IsActive);
@@ -156,6 +156,26 @@ public class HomeTests : PlayerTest
         Assert.False(Find<Image>(Dragon + "/Colour 5/Lock").enabled);
         Assert.False(Find<Button>(Dragon + "/Unlock").interactable);
         Assert.Contains("[social] achievement DragonColor 2", Output.ToString());
+    }
+
+    [Fact]
+    public void A_power_chosen_before_the_dragon_page_was_left_is_bought_for_500_once_chosen_again()
+    {
+        Home(data => data.CurrentMoney = 1200);
+        var colours = PlayerInfo.PlayerData.AllDragonsColor.Select(c => c.IsActive).ToArray();
+        Call(Menu, "VerticalSwipingMenu.MoveTo 1");
+        Call(Team, "HorizontalSwipingMenu.MoveTo 2");
+        Call(Dragon, "DragonSheet.SelectPower 2");
+        Call(Team, "HorizontalSwipingMenu.MoveTo 0");
+        Call(Team, "HorizontalSwipingMenu.MoveTo 2");
+        Assert.False(Find<Button>(Dragon + "/Unlock").interactable); // the owned colour is shown again
+
+        Call(Dragon, "DragonSheet.SelectPower 2");
+        Click(Dragon + "/Unlock");
+        Click(Warning + "/Panel/Yes");
+        Assert.Equal(700, Saved.CurrentMoney);
+        Assert.True(PlayerInfo.PlayerData.AllDragonsPower[1].IsActive);
+        Assert.Equal(colours, PlayerInfo.PlayerData.AllDragonsColor.Select(c => c.IsActive));
     }
 
     [Fact]

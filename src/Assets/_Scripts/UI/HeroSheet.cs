@@ -349,5 +349,6 @@ public class HeroSheet : MonoBehaviour
         _hero.NewTalents = new int[7];
         MoneyManager.Current().Add(-_resetCost);
         DisplayHeroInfo();
+        FindObjectOfType<TalentCount>().UpdateText();
     }
 }

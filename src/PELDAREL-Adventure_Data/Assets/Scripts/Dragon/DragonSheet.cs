@@ -17,7 +17,9 @@ public class DragonSheet : MonoBehaviour
     void OnEnable()
     {
         _selectedColor = _selectedColor ?? PlayerInfo.PlayerData.SelectedDragonColor;
+        _selectedPower = null;
         this.SetColor();
+        unlockButton.interactable = !_selectedColor.IsActive;
     }
 
     public void SelectPower(int id)
