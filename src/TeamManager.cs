@@ -59,7 +59,7 @@ public class TeamManager : MonoBehaviour
     {
         for (int i = 0; i < heroes.Length; i++)
         {
-            if (heroes[i].Id == hero.Id)
+            if (heroes[i].CristalPrefabName == hero.CristalPrefabName)
             {
                 SelectHero(heroes[selectedIndex], i, false);
             }

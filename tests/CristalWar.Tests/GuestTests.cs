@@ -56,6 +56,15 @@ public class GuestTests : PlayerTest
         Assert.Equal("MenuPrincipal", Scene);
     }
 
+    [Fact]
+    public void A_hero_of_a_colour_the_team_holds_takes_that_heros_slot_so_each_colour_stays_once()
+    {
+        PlayerInfo.PlayerData.AllHeroes.Single(h => h.Id == 8).IsActive = true;
+        OpenHeroSelection();
+        Choose(4.5f, 6); // Con Khi's slot gets Kahina purple (two to the right), whose colour Borac holds in slot 0
+        Assert.Equal(new[] { 4, 2, 3, 8 }, Team);
+    }
+
     private const string Selection = "\"Static Canvas/Selection\"";
     private const string Versus = "\"Static Canvas/Menu/0 Play/Play/Description\"";
 
