@@ -113,7 +113,14 @@ namespace CristalWar.UnityPlayer
         private void Click(string path)
         {
             var button = Find(path).GetComponent<Button>() ?? throw new ArgumentException($"no Button at '{path}'");
-            button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            try
+            {
+                button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            }
+            catch (Exception e)
+            {
+                _print($"[exception] {e}");
+            }
             EngineHost.Frame();
         }
 
@@ -138,15 +145,19 @@ namespace CristalWar.UnityPlayer
             }
             if (method == null) throw new ArgumentException($"no method {parts[1]} taking {args.Length} argument(s)");
             var parameters = method.GetParameters();
-            var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
-                : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : throw new FormatException($"{p.Name} missing")).ToArray();
             try
             {
+                var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
+                    : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : throw new FormatException($"{p.Name} missing")).ToArray();
                 method.Invoke(component, values);
             }
             catch (TargetInvocationException e)
             {
                 _print($"[exception] {e.InnerException}");
+            }
+            catch (InvalidCastException e)
+            {
+                _print($"[exception] {e}");
             }
             EngineHost.Frame();
         }

@@ -47,6 +47,10 @@ public class TutorialTests : PlayerTest
         Assert.IsType<ScriptedPlayer>(Tutorial.Player2);
 
         TapUntil(8);
+        // the board's hand shows the swap the step waits for, (6, 6) -> (5, 6)
+        var hand = Find<Transform>("Hand(Clone)").position;
+        Assert.Equal(7.2, hand.y, 2);
+        Assert.InRange(hand.x, 5.99f, 7.21f);
         Run("drag 0 0 1.2 0", "wait 3", "drag 7.2 7.2 7.2 6", "wait 3");
         Assert.Equal(8, Tutorial.step);
         Assert.Equal(3, Tutorial.Player1.actionsLeft);

@@ -470,6 +470,8 @@ public class TutorialGameManager : ScriptedGameManager
             GameState = GAME_STATE.Playing;
             _scriptedCristalManager1 = Player1.GetComponentInChildren<ScriptedCristalManager>();
             _scriptedCristalManager2 = Player2.GetComponentInChildren<ScriptedCristalManager>();
+            _scriptedCristalManager1.InitializeScriptedCristals("rprppybrryybrbyybybpyryyrppbbrpbpypbbryrryybyppyp");
+            _scriptedCristalManager2.InitializeScriptedCristals("bpbbrrbrbprrppprprgrpbgrgrpbpgpgprbpprbrggbgrbrbb");
         }
 
         else if (GameState == GAME_STATE.Playing)

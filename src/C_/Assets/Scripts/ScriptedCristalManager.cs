@@ -9,7 +9,16 @@ public class ScriptedCristalManager : CristalManager
 
     public void ShowHand()
     {
-        FindObjectOfType<HandManager>().Show(expectedStartCristal.transform.position, expectedEndCristal.transform.position, true);
+        GetComponent<HandManager>().Show(expectedStartCristal.transform.position, expectedEndCristal.transform.position, true);
+    }
+
+    public override void SwitchCristalsAndCheckMatches()
+    {
+        if (endCristal != null)
+        {
+            GetComponent<HandManager>().Stop();
+        }
+        base.SwitchCristalsAndCheckMatches();
     }
 
     protected override bool SelectStartCristal(Cristal cristal)

@@ -28,7 +28,13 @@ public class ScriptedHeroManager : HeroManager
 
     public void ShowHand()
     {
-        FindObjectOfType<HandManager>().Show(expectedStartHero.transform.position, expectedEndHero.transform.position, true);
+        GetComponent<HandManager>().Show(expectedStartHero.transform.position, expectedEndHero.transform.position, true);
+    }
+
+    protected override void SwitchHeroes()
+    {
+        GetComponent<HandManager>().Stop();
+        base.SwitchHeroes();
     }
 
     protected override bool SelectFirstHero(Hero hero)

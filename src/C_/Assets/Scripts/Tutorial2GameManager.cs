@@ -154,6 +154,8 @@ public class Tutorial2GameManager : ScriptedGameManager
             GameState = GAME_STATE.Playing;
             _scriptedCristalManager1 = Player1.GetComponentInChildren<ScriptedCristalManager>();
             _scriptedCristalManager2 = Player2.GetComponentInChildren<ScriptedCristalManager>();
+            _scriptedCristalManager1.InitializeScriptedCristals("pprpgpprgrrgprryprpgpprrggpprgryprgyypyrygprygryy");
+            _scriptedCristalManager2.InitializeScriptedCristals("rrpgrrbgbbppgpgprbpbgbpgprgbrbppggppgrrgbggbrgppg");
         }
         else if (GameState == GAME_STATE.Playing)
         {
