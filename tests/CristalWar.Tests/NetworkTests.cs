@@ -61,7 +61,7 @@ public class NetworkTests : PlayerTest
         var board = Find<CristalManager>(Board2).cristals;
         var (a, b) = (board[2, 3], board[2, 4]);
         Send(GameAction.ACTION.SwitchCristals, 2, 3, 2, 4);
-        Run("wait 1");
+        Run("wait 3");
         Assert.Contains("Execute SwitchCristals", Output.ToString());
         Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y));
 

@@ -104,7 +104,8 @@ namespace CristalWar.UnityPlayer
         {
             var root = Build.Go(name, game, ai ? typeof(AIPlayer) : typeof(Player)).transform;
             root.position = new Vector3(ai ? 20 : 0, 0, 0);
-            var board = Build.Go("CristalManager", root, ai ? typeof(AICristalManager) : typeof(CristalManager), typeof(Animator))
+            // the tutorial's board and heroes point at the swap they wait for with a hand of their own
+            var board = Build.Go("CristalManager", root, ai ? typeof(AICristalManager) : typeof(CristalManager), typeof(Animator), typeof(HandManager))
                 .GetComponent<CristalManager>();
             board.transform.localPosition = new Vector3(3.6f, 3.6f, 0);
             board.rows = board.columns = 7;
@@ -113,16 +114,13 @@ namespace CristalWar.UnityPlayer
             // a little longer than Cristal.FallFrom's 0.5 s, so the fallen cristals have settled when the board is checked
             board.fallDuration = 0.52f;
             board.cheer = cheer;
-            // the tutorial's board and heroes point at the swap they wait for with a hand of their own
-            board.gameObject.AddComponent<HandManager>().HandPrefab = (GameObject)Resources.Load("Prefabs/UI/Hand");
-            var heroes = Build.Go("HeroManager", root, ai ? typeof(AIHeroManager) : typeof(HeroManager)).transform;
+            var heroes = Build.Go("HeroManager", root, ai ? typeof(AIHeroManager) : typeof(HeroManager), typeof(HandManager)).transform;
             foreach (var line in Enumerable.Range(0, 4))
             {
                 var hero = HeroBody("Hero " + line, heroes, typeof(Hero));
                 hero.transform.localPosition = new Vector3(-3, 7.2f - 2.4f * line, 0);
                 hero.GetComponent<Hero>().Line = line;
             }
-            heroes.gameObject.AddComponent<HandManager>().HandPrefab = (GameObject)Resources.Load("Prefabs/UI/Hand");
             var dragon = Build.Go("Dragon", root, typeof(Animator)).transform;
             dragon.localPosition = new Vector3(-7, 3.6f, 0);
             foreach (var i in Enumerable.Range(1, 6))
