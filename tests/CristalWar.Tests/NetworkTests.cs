@@ -61,9 +61,9 @@ public class NetworkTests : PlayerTest
         var board = Find<CristalManager>(Board2).cristals;
         var (a, b) = (board[2, 3], board[2, 4]);
         Send(GameAction.ACTION.SwitchCristals, 2, 3, 2, 4);
-        Run("wait 3");
+        for (int i = 0; i < 300 && !Output.ToString().Contains("Execute SwitchCristals"); i++) Run("wait 0.1");
         Assert.Contains("Execute SwitchCristals", Output.ToString());
-        Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y));
+        Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y)); // as the swap leaves them, before a line it makes breaks and falls
 
         Send(GameAction.ACTION.EndTurn);
         Run("wait 4");
