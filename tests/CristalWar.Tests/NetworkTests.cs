@@ -66,7 +66,8 @@ public class NetworkTests : PlayerTest
         Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y)); // as the swap leaves them, before a line it makes breaks and falls
 
         Send(GameAction.ACTION.EndTurn);
-        Run("wait 4");
+        var player1 = Find<Player>("GameManager/Player1");
+        for (int i = 0; i < 300 && !(GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready); i++) Run("wait 0.1");
         var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
         var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
         Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
