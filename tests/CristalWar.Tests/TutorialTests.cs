@@ -92,6 +92,7 @@ public class TutorialTests : PlayerTest
         Run("click \"Static Canvas/Player1Item\"", "wait 2");
         Assert.True(Tutorial.Player1.heroManager.Heroes[1].Health > 0);
         Swap(35, "6 2.4 4.8 2.4");
+        Assert.True(board.cristals[5, 4] == null); // the shown swap lined up three greens in column 5, which broke (no refill within the turn)
         Swap(37, "4.8 2.4 3.6 2.4");
         TapUntil(42);
 

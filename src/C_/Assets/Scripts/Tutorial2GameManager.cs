@@ -276,7 +276,7 @@ public class Tutorial2GameManager : ScriptedGameManager
                     case 26:
                         if (GameManager.ActivePlayer.state == Player.STATE.Ready)
                         {
-                            GameManager.ActivePlayer.GetComponentInChildren<ScriptedCristalManager>().InitializeScriptedCristals("gyrpryyryyggrygrrggrpyggrpgrpryrgprpgypypgpgppyg");
+                            GameManager.ActivePlayer.GetComponentInChildren<ScriptedCristalManager>().InitializeScriptedCristals("gyrpryyryyggrygrrggrpyggrpgrpryrrgprpgypypgpgppyg");
                             step++;
                         }
 
