@@ -33,11 +33,6 @@ public class MatchTests : PlayerTest
         WaitFor(() => Ready);
     }
 
-    private void WaitFor(System.Func<bool> done, string step = "wait 0.1")
-    {
-        for (int i = 0; i < 3000 && !done(); i++) Run(step);
-    }
-
     private static bool Ready => GameManager.ActivePlayer == Game.Player1 && Game.Player1.state == Player.STATE.Ready && Game.Player1.actionsLeft > 0;
 
     // The longest line the player can make by swapping two neighbours: the drag, and the cristals it lines up

@@ -61,13 +61,13 @@ public class NetworkTests : PlayerTest
         var board = Find<CristalManager>(Board2).cristals;
         var (a, b) = (board[2, 3], board[2, 4]);
         Send(GameAction.ACTION.SwitchCristals, 2, 3, 2, 4);
-        for (int i = 0; i < 300 && !Output.ToString().Contains("Execute SwitchCristals"); i++) Run("wait 0.1");
+        WaitFor(() => Output.ToString().Contains("Execute SwitchCristals"), tries: 300);
         Assert.Contains("Execute SwitchCristals", Output.ToString());
         Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y)); // as the swap leaves them, before a line it makes breaks and falls
 
         Send(GameAction.ACTION.EndTurn);
         var player1 = Find<Player>("GameManager/Player1");
-        for (int i = 0; i < 300 && !(GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready); i++) Run("wait 0.1");
+        WaitFor(() => GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready, tries: 300);
         var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
         var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
         Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");

@@ -38,6 +38,12 @@ public abstract class PlayerTest : GameTest
         }
     }
 
+    // Runs the step until done, at most `tries` times
+    protected void WaitFor(System.Func<bool> done, string step = "wait 0.1", int tries = 3000)
+    {
+        for (int i = 0; i < tries && !done(); i++) Run(step);
+    }
+
     protected static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
 
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
