@@ -460,13 +460,13 @@ public class Hero : MonoBehaviour
     {
         SoundEffectsManager.Current().Play("perso selection");
         transform.localScale *= 1.2f;
-        _ghost.transform.localScale *= 1.2f;
+        if (_ghost != null) _ghost.transform.localScale *= 1.2f;
     }
     public void Unselect()
     {
         _switchAudio?.SetActive(false);
         transform.localScale /= 1.2f;
-        _ghost.transform.localScale /= 1.2f;
+        if (_ghost != null) _ghost.transform.localScale /= 1.2f;
     }
     protected void TryLaunchSpecial(bool attackPlayer, Hero hero)
     {

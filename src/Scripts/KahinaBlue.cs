@@ -12,6 +12,7 @@ public class KahinaBlue : Kahina
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {
         overHeal = 0;
+        rezWaitTime = 0;
         Hero firstAlly = GetComponentInParent<HeroManager>().GetNextHero(Line);
         Hero secondAlly = GetComponentInParent<HeroManager>().GetPreviousHero(Line);
               

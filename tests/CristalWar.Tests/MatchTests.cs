@@ -127,10 +127,9 @@ public class MatchTests : PlayerTest
         Assert.Equal(2, PlayerInfo.PlayerData.ArcadeMaxLevel);
     }
 
-    [Fact]
-    public void The_attack_phase_higher_power_hits_a_tie_fails_and_a_dead_heros_line_hits_the_dragon()
+    // Waits for the next attack phase and, before its first attack, takes every hero's power and special away
+    private (Hero[] mine, Hero[] theirs) AttackPhase()
     {
-        StartMatch();
         Run("wait 31");
         WaitFor(() => Game.GameState == GameManager.GAME_STATE.Attacking && GameObject.Find("CristalEnergy(Clone)") == null, "wait 0.02");
         var mine = Game.heroManager1.Getheroes();
@@ -140,6 +139,14 @@ public class MatchTests : PlayerTest
             h.SpecialPoints = 0;
             h.rawPower = 0;
         }
+        return (mine, theirs);
+    }
+
+    [Fact]
+    public void The_attack_phase_higher_power_hits_a_tie_fails_and_a_dead_heros_line_hits_the_dragon()
+    {
+        StartMatch();
+        var (mine, theirs) = AttackPhase();
         (mine[0].rawPower, theirs[0].rawPower, mine[1].rawPower, theirs[1].rawPower, mine[2].rawPower) = (50, 30, 40, 40, 25);
         theirs[2].Health = 0;
         var before = mine.Concat(theirs).Select(h => h.Health).ToArray();
@@ -171,5 +178,93 @@ public class MatchTests : PlayerTest
         Assert.Equal(100 + Mathf.Round(0.3f * healed.MaxHealth), healed.Health);
         Assert.False(Game.Player1.HasItem);
         Assert.Equal(3, Game.Player1.actionsLeft);
+    }
+
+    [Fact]
+    public void An_idle_players_turn_ends_when_its_timer_runs_out_every_turn()
+    {
+        StartMatch();
+        for (int turn = 0; turn < 2; turn++)
+        {
+            WaitFor(() => Ready);
+            var start = Time.time;
+            WaitFor(() => Game.Player1.state != Player.STATE.Ready, "wait 0.5", 100);
+            Assert.InRange(Time.time - start, 28f, 31f);
+        }
+    }
+
+    [Fact]
+    public void Specials_Namu_blue_raises_its_dead_next_ally_and_the_Con_Khi_heal_leaves_with_its_last_turn()
+    {
+        PlayerInfo.PlayerData.TeamHeroIds = new[] { 25, 19, 16, 24 }; // Mistri green, Con Khi yellow, Namu blue, Mistri purple
+        StartMatch();
+        var (mine, _) = AttackPhase();
+        mine[3].Health = 0;
+        (mine[1].rawPower, mine[1].SpecialPoints, mine[2].rawPower, mine[2].SpecialPoints) = (40, 1, 50, 1);
+        WaitFor(() => Game.GameState == GameManager.GAME_STATE.Playing);
+
+        Assert.Equal((1, 1, false), (mine[3].Health, mine[3].shieldDuration, mine[1].IsShielded)); // at level 100, Namu's dead next ally is raised
+        Assert.NotNull(Game.Player1.transform.Find("ConKhiYellowHeal"));
+        Game.Player1.procs.Single(p => p.Name == "ConKhiYellowHeal").Duration = 1; // its last turn is the player's next one
+        WaitFor(() => !Game.Player1.procs.Any(p => p.Name == "ConKhiYellowHeal"), "wait 1", 200);
+        Run("wait 0.1");
+        Assert.True(Game.Player1.transform.Find("ConKhiYellowHeal") == null);
+    }
+
+    [Fact]
+    public void A_Mistri_green_drone_replaced_before_it_used_a_charge_gives_no_power()
+    {
+        PlayerInfo.PlayerData.TeamHeroIds = new[] { 25, 19, 16, 24 };
+        foreach (var hero in PlayerInfo.PlayerData.TeamHeroes)
+        {
+            (hero.IsActive, hero.Level) = (true, 50); // the arcade keeps the levels: drones of 8 charges
+        }
+        StartMatch(7);
+        for (int phase = 0; phase < 2; phase++)
+        {
+            var (mine, _) = AttackPhase();
+            (mine[2].Health, mine[3].Health, mine[0].rawPower, mine[0].SpecialPoints) = (0, 0, 50, 2); // drones on Mistri and line 1
+            WaitFor(() => mine[1].rawPower > 0 || Game.GameState == GameManager.GAME_STATE.Playing, "wait 0.02");
+            Assert.Equal(0, mine[1].rawPower);
+        }
+    }
+
+    [Fact]
+    public void A_missile_clicked_twice_in_its_flight_hits_once()
+    {
+        PlayerInfo.PlayerData.MyBag.Add(PlayerInfo.PlayerData.AllItems.First(i => i.PrefabName == "WhiteMissileItem"));
+        StartMatch(10, "call \"Static Canvas/Bag\" BagManager.SelectItem 0", "click \"Static Canvas/Equip\"");
+        var theirs = Game.heroManager2.Getheroes();
+        var before = theirs.Select(h => h.Health).ToArray();
+        Run("click \"Static Canvas/Player1Item\"", "wait 0.1", "click \"Static Canvas/Player1Item\"", "wait 8");
+
+        var hit = Assert.Single(theirs.Where((h, i) => h.Health != before[i]));
+        Assert.Equal(before[System.Array.IndexOf(theirs, hit)] - Mathf.Round(hit.MaxHealth * 0.3f), hit.Health);
+        Assert.False(Game.Player1.HasItem);
+    }
+
+    [Fact]
+    public void The_AI_finds_the_one_line_in_its_last_column_and_keeps_a_hero_order_that_wins()
+    {
+        StartMatch();
+        var board = (AICristalManager)Game.Player2.cristalManager;
+        var types = Game.heroManager2.Getheroes().Select(h => h.Type).ToArray();
+        for (int i = 0; i < 49; i++)
+        {
+            board.cristals[i % 7, i / 7].Type = types[i == 48 ? 0 : (i % 7 + 2 * (i / 7)) % 4]; // no line; one swap makes one: (6, 3) with (6, 4)
+        }
+        board.Calculate();
+        WaitFor(() =>
+        {
+            if (board.readyForNextCalc == true) board.ResumeCalculation(); // as the AI does on its turn
+            return board.NextMove != null;
+        }, "wait 0.02", 200);
+        Assert.Equal((6, 3, 6, 4), (board.NextMove.First.X, board.NextMove.First.Y, board.NextMove.Second.X, board.NextMove.Second.Y));
+
+        var mine = Game.heroManager1.Getheroes();
+        var theirs = Game.heroManager2.Getheroes();
+        (theirs[0].rawPower, mine[0].Health, mine[1].Health, Game.Player1.currentHealth) = (20, 0, 1, 1);
+        GameManager.InactivePlayer = Game.Player1; // as on the AI's turn
+        Assert.False(((AIHeroManager)Game.heroManager2).IsHeroMoveWorthIt()); // line 0 ends the match; a swap would only kill at line 1
     }
 }

@@ -41,7 +41,7 @@ public class DragonBomb : DragonPower
   {
     var cristals = _player.cristalManager.cristals.Cast<Cristal>().Where(c => c != null).ToArray();
 
-    TriggerPower(GameManager.Random.Next(0, cristals.Length - 1), callBack);
+    TriggerPower(GameManager.Random.Next(0, cristals.Length), callBack);
   }
 
   IEnumerator MakeCristalExplode(Vector3 position, int x, int y)

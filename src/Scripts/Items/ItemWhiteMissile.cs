@@ -32,6 +32,7 @@ public class WhiteMissileItem : PlayerItem
             var trail = PrefabManager.Instantiate<GameObject>("Prefabs/Items/Flammes Missile", Image.transform);
             trail.transform.SetAsFirstSibling();
 
+            Player.HasItem = false; // the item is spent once the missile flies
             var move = Image.AddComponent<MoveManager>();
             move.Move(hero.transform.position, () =>
             {

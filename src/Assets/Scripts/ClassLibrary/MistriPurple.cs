@@ -62,7 +62,7 @@ public class MistriPurple : Mistri
                         {
                             droneAttack.GetComponent<MoveManager>().Move(enemy.transform.position, () =>
                             {
-                                enemy.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / 10)));
+                                enemy.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)));
                                 enemy.DestroyWithExplosion(droneAttack, GetExplosionName());
                             });
                         }
@@ -73,7 +73,7 @@ public class MistriPurple : Mistri
                                 Player enemyPlayer = enemy.GetComponentInParent<Player>();
                                 droneAttack.GetComponent<MoveManager>().Move(enemy.transform.position + enemyPlayer.dragonX * Vector3.right, () =>
                                 {
-                                    enemyPlayer.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / 10)));
+                                    enemyPlayer.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)));
                                     enemy.DestroyWithExplosion(droneAttack, GetExplosionName());
                                 });
                             }
@@ -81,10 +81,10 @@ public class MistriPurple : Mistri
                             {
                                 Hero otherEnemy = hero.GetComponentInParent<HeroManager>().Heroes
                                     .Where(h => h.Health > 0)
-                                    .OrderBy(h => GameManager.Random.Next()).First();
+                                    .OrderBy(h => GameManager.Random.Next()).FirstOrDefault() ?? enemy;
                                 droneAttack.GetComponent<MoveManager>().Move(otherEnemy.transform.position, () =>
                                 {
-                                    otherEnemy.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / 10)));
+                                    otherEnemy.Damage(Mathf.Ceil(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)));
                                     otherEnemy.DestroyWithExplosion(droneAttack, GetExplosionName());
                                 });
                             }

@@ -70,11 +70,11 @@ public class MistriRed : Mistri
                     droneAttack.transform.position = drone.transform.position;
                     droneAttack.GetComponent<MoveManager>().Move(hero.GetComponentInParent<Player>().dragonX * Vector3.right, () =>
                     {
-                        enemyPlayer.Damage(Mathf.Ceil(amount * GetDurationMultiplier(playerProc.Duration, drone.charges > 0) * (1 - drone.charges / 10)));
+                        enemyPlayer.Damage(Mathf.Ceil(amount * GetDurationMultiplier(playerProc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)));
                         hero.DestroyWithExplosion(droneAttack, GetExplosionName());
                         if (GetAdditionnalEffectEnabled())
                         {
-                            enemyPlayer.AddPower(Mathf.Ceil(-50 * (1 - drone.charges / 10)));
+                            enemyPlayer.AddPower(Mathf.Ceil(-50 * (1 - drone.charges / drone.maxCharges)));
                         }
                     });
                     drone.gameObject.DestroySelf();

@@ -58,10 +58,10 @@ public class MistriYellow : Mistri
                 player.procs.Add(playerProc);
                 drone.trigger = () =>
                 {
-                    player.Heal(Mathf.Ceil(amount * GetDurationMultiplier(playerProc.Duration, drone.charges > 0) * (1 - drone.charges / 10)));
+                    player.Heal(Mathf.Ceil(amount * GetDurationMultiplier(playerProc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)));
                     if (GetAdditionnalEffectEnabled())
                     {
-                        player.AddPower(Mathf.Ceil(50 * (1 - drone.charges / 10)));
+                        player.AddPower(Mathf.Ceil(50 * (1 - drone.charges / drone.maxCharges)));
                     }
                     drone.gameObject.DestroySelf();
                     GetComponentInParent<Player>().procs.RemoveAll(p => p.Name == "MistriYellowDrone");

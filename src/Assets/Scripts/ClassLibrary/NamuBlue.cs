@@ -10,9 +10,10 @@ public class NamuBlue : Namu
     
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {
+        rezWaitTime = 0;
         var firstAlly = GetComponentInParent<HeroManager>().GetNextHero(Line);
         var secondAlly = GetComponentInParent<HeroManager>().GetPreviousHero(Line);
-        if (SpecialPoints == 1 && ((firstAlly.Health == 0 && IsAbove75()) || firstAlly.MaxHealth - firstAlly.Health < secondAlly.MaxHealth - secondAlly.Health))
+        if (SpecialPoints == 1 && ((firstAlly.Health == 0 && !IsAbove75()) || firstAlly.MaxHealth - firstAlly.Health < secondAlly.MaxHealth - secondAlly.Health))
         {
             firstAlly = secondAlly;
         }

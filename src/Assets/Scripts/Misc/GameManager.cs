@@ -160,6 +160,7 @@ public class GameManager : MonoBehaviour {
 		
 		//Start Timer with the number of actions as duration
 		timer.StartTimer(MaxActionsPerTurn);
+		timer.Pause(false);
 		
 		//Inform Players that new turn started
 		ActivePlayer.StartNewTurn(MaxActionsPerTurn);

@@ -71,5 +71,7 @@ public class DroneMoveManager : MoveManager
     {
         base.Move(target, callBack, speed, accelerated);
         state = STATE.Going;
+        _elapsedTrime = 0;
+        _referenceLocalPosition = null;
     }
 }

@@ -125,15 +125,15 @@ public class SimulatedPlayer : Player
 
 	private void InitializeCalculator(List<CristalCalculator> calculators)
 	{
-		for (int x = 0; x < 6; x++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int y = 0; y < 6; y++)
+			for (int y = 0; y < 7; y++)
 			{
 				Cristal cristal = cristalManager.cristals[x, y];
 				if (cristal == null || cristal.isBlocked > 0)
 					continue;
 
-				Cristal nextCristal = cristalManager.cristals[x + 1, y];
+				Cristal nextCristal = x < 6 ? cristalManager.cristals[x + 1, y] : null;
 
 				if (nextCristal != null && nextCristal.Type != cristal.Type &&
 				    cristalManager.AreCristalSwitchable(cristal, nextCristal))
@@ -149,7 +149,7 @@ public class SimulatedPlayer : Player
 					calculators.Add(calculator);
 				}
 
-				nextCristal = cristalManager.cristals[x, y + 1];
+				nextCristal = y < 6 ? cristalManager.cristals[x, y + 1] : null;
 
 				if (nextCristal != null && nextCristal.Type != cristal.Type &&
 				    cristalManager.AreCristalSwitchable(cristal, nextCristal))
@@ -170,15 +170,15 @@ public class SimulatedPlayer : Player
 
 	private void InitializeCalculator(CristalCalculator calculator, List<CristalCalculator> calculators)
 	{
-		for (int x = 0; x < 6; x++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int y = 0; y < 6; y++)
+			for (int y = 0; y < 7; y++)
 			{
 				Cristal cristal = cristalManager.cristals[x, y];
 				if (cristal == null || cristal.isBlocked > 0)
 					continue;
 
-				Cristal nextCristal = cristalManager.cristals[x + 1, y];
+				Cristal nextCristal = x < 6 ? cristalManager.cristals[x + 1, y] : null;
 
 				if (nextCristal != null && nextCristal.Type != cristal.Type &&
 				    cristalManager.AreCristalSwitchable(cristal, nextCristal))
@@ -190,7 +190,7 @@ public class SimulatedPlayer : Player
 					calculators.Add(newCalculator);
 				}
 
-				nextCristal = cristalManager.cristals[x, y + 1];
+				nextCristal = y < 6 ? cristalManager.cristals[x, y + 1] : null;
 
 				if (nextCristal != null && nextCristal.Type != cristal.Type &&
 				    cristalManager.AreCristalSwitchable(cristal, nextCristal))

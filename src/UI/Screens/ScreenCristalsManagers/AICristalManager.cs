@@ -320,13 +320,13 @@ public class AICristalManager : CristalManager {
 		VirtualCristal nextcristal;
 		MoveList newMove;
 
-		for (int x = 0; x < rows - 1; x++) {
-			for (int y = 0; y < cols - 1; y++) {
+		for (int x = 0; x < rows; x++) {
+			for (int y = 0; y < cols; y++) {
 				currentcristal = move.cristals[x, y];
 				if (currentcristal == null)
 					continue;
 
-				nextcristal = move.cristals[x + 1, y];
+				nextcristal = x + 1 < rows ? move.cristals[x + 1, y] : null;
 				if (nextcristal != null && nextcristal.Type != currentcristal.Type) {
 					if (AreCristalSwitchable(cristals[x, y], cristals[x + 1, y])) {
 						newMove = move.Clone();
@@ -337,7 +337,7 @@ public class AICristalManager : CristalManager {
 						tempMoves.Add(newMove);
 					}
 				}
-				nextcristal = move.cristals[x, y + 1];
+				nextcristal = y + 1 < cols ? move.cristals[x, y + 1] : null;
 				if (nextcristal != null && nextcristal.Type != currentcristal.Type) {
 					if (AreCristalSwitchable(cristals[x, y], cristals[x, y + 1])) {
 						newMove = move.Clone();

@@ -136,9 +136,13 @@ public class AIHeroManager : HeroManager {
 		public bool GreaterThan(Score score) {
 			if (this.Victory && !score.Victory)
 				return true;
+			if (!this.Victory && score.Victory)
+				return false;
 
 			if (!this.Defeat && score.Defeat)
 				return true;
+			if (this.Defeat && !score.Defeat)
+				return false;
 
 			if (this.Kills != score.Kills)
 				return this.Kills > score.Kills;

@@ -56,7 +56,7 @@ public class MistriGreen : Mistri
                         drone.transform.parent = ally.transform;
                         drone.trigger = () =>
                         {
-                            ally.AddPower(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / 10)); //Increment power
+                            ally.AddPower(amount * GetDurationMultiplier(proc.Duration, drone.charges > 0) * (1 - drone.charges / drone.maxCharges)); //Increment power
                             if (GetAdditionnalEffectEnabled() && drone.charges <= 0)
                             {
                                 ally.AddSpecialPoints(1);

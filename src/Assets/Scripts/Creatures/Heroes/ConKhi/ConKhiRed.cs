@@ -42,9 +42,10 @@ public class ConKhiRed : ConKhi
 				{
 					if (!p.procs.Any((Proc<Player> x) => x.Name == "ConKhiRedPoison" && x.Duration > 0))
 					{
-						GameObject gameObject2 = this.transform.Find("ConKhiRedPoison")?.gameObject;
+						GameObject gameObject2 = p.transform.Find("ConKhiRedPoison")?.gameObject;
 						if (gameObject2 != null)
 						{
+							gameObject2.transform.parent = null; // a new special looks for it before it is gone
 							gameObject2.DestroySelf();
 						}
 					}
