@@ -81,6 +81,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public bool isPlaying { get; private set; }
+        public float volume { get; set; } = 1;
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
     }

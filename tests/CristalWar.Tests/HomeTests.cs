@@ -90,6 +90,9 @@ public class HomeTests : PlayerTest
         Assert.Equal("Aria Two", Shown("Static Canvas/Player Name"));
         Assert.True(Saved.FastLoading);
         Assert.Equal(0, Saved.MusicVolume);
+        Assert.False(Find<AudioSource>("BackgroundMusicManager").isPlaying);
+        Call("Static Canvas/Options", "Options.ToggleMusic");
+        Assert.Equal((true, 1 / 3f), (Find<AudioSource>("BackgroundMusicManager").isPlaying, Find<AudioSource>("BackgroundMusicManager").volume));
         using var http = new HttpClient();
         var onServer = JsonConvert.DeserializeObject<PlayerData>(http.GetStringAsync(Server.BaseUrl + "api/PlayerData/" + Saved.UserID).Result);
         Assert.True(onServer.FastLoading);
@@ -125,8 +128,9 @@ public class HomeTests : PlayerTest
         Call(Team, "HorizontalSwipingMenu.MoveTo 1");
         Call(Heroes, "HeroSheet.Get 6");
         Click(Explanation + "/planche 2/Image");
-        Click(Warning + "/Panel/Yes");
-        Assert.True(Saved.AllHeroes.Single(h => h.Id == 6).IsActive);
+        Run($"click \"{Warning}/Panel/Yes\"");
+        Assert.True(Saved.AllHeroes.Single(h => h.Id == 6).IsActive); // saved by the unlock's own sync, before the money counts down
+        Run("wait 1");
         Assert.Equal(200, Saved.CurrentMoney);
         Assert.Equal("1", Shown(Heroes + "/Heroes/Hero 6/Level"));
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using CristalWar.Server;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 using Xunit;
@@ -12,13 +13,14 @@ using Xunit;
 public class NetworkTests : PlayerTest
 {
     private const string Board2 = "GameManager/Player2/CristalManager";
-    private static readonly HttpClient Http = new HttpClient();
+    private static readonly HttpClient Http = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
 
     // A returning player chooses "online with items" and validates the team; `opponent` joins first, before the
     // player's many requests from the start to the match
     private void Online(double joinWait = 120, int pvp = 0, string name = "Aria", Action opponent = null)
     {
         StartServer(joinWaitSeconds: joinWait);
+        AIManager.UseItems = true; // the mode chosen below, which the opponent joins with
         opponent?.Invoke();
         PlayerInfo.PlayerData.Name = name;
         PlayerInfo.PlayerData.PvPScore = pvp;
@@ -73,6 +75,30 @@ public class NetworkTests : PlayerTest
         Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
         var sent = JsonConvert.DeserializeObject<GameAction>(Get("play/bran/actions/2"));
         Assert.Equal((GameAction.ACTION.SwitchCristals, x, 0, x + 1, 0), (sent.Action, sent.XStart, sent.YStart, sent.XEnd, sent.YEnd));
+    }
+
+    [Fact]
+    public void A_swap_made_while_the_server_is_down_reaches_the_opponent_once_the_server_is_back()
+    {
+        Task<string> join = null;
+        Online(opponent: () => join = Join());
+        _ = join.Result;
+        Send(GameAction.ACTION.EndTurn);
+        var player1 = Find<Player>("GameManager/Player1");
+        WaitFor(() => GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready, tries: 300);
+        Server.Stop();
+        var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
+        var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
+        Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
+
+        Server = new GameServer(Server.Port);
+        Server.Start();
+        var me = LobbyHub.Current().GetConnectionId();
+        Task.WaitAll(Post($"play/{me}/joingame", JsonPlayer.Get(me)), Join()); // the same two players in the server's new match
+        WaitFor(() => Get("play/bran/actions/0") != "null", "wait 1", 60);
+        var sent = JsonConvert.DeserializeObject<GameAction>(Get("play/bran/actions/0"));
+        Assert.NotNull(sent);
+        Assert.Equal((GameAction.ACTION.SwitchCristals, x, x + 1), (sent.Action, sent.XStart, sent.XEnd));
     }
 
     [Fact]

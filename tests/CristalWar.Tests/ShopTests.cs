@@ -168,4 +168,16 @@ public class ShopTests : PlayerTest
         Assert.Equal(1510, Data.CurrentMoney);
         Assert.Contains("[social] achievement YOUR_AD_ACHIEVEMENT_ID", Output.ToString());
     }
+
+    [Fact]
+    public void Money_given_then_taken_before_it_is_counted_ends_at_the_sum_and_is_saved()
+    {
+        Home(d => d.CurrentMoney = 100);
+        MoneyManager.Current().Add(40);
+        MoneyManager.Current().Add(-50); // a price paid while the gain is still counted in
+        Run("wait 2");
+        Assert.Equal("90", MoneyText);
+        PlayerInfo.PlayerData = null;
+        Assert.Equal(90, Data.CurrentMoney);
+    }
 }

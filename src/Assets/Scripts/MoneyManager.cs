@@ -14,7 +14,7 @@ public class MoneyManager : MonoBehaviour
         if (_pendingAmount == 0) return;
         else
         {
-            var delta = Math.Ceiling(_fullAmount / 20);
+            var delta = Math.Sign(_pendingAmount) * Math.Max(1, Math.Ceiling(Math.Abs(_fullAmount) / 20));
             if (Math.Abs(delta) > Math.Abs(_pendingAmount)) delta = _pendingAmount;
             _pendingAmount -= delta;
             PlayerInfo.PlayerData.CurrentMoney += delta;

@@ -28,6 +28,11 @@ public class BackgroundMusicManager : MonoBehaviour
 
     public void SetMusicVolumeTo(int volume)
     {
+        PlayerInfo.PlayerData.MusicVolume = volume;
+        if (_music != null)
+        {
+            _music.volume = volume / 3f;
+        }
         Refresh();
     }
 

@@ -88,6 +88,7 @@ public class TalkingHub : MonoBehaviour
         else
         {
             Debug.Log(error);
+            _pendingAction = null; // still queued: sent again by the next Update
             if (Disconnected != null)
                 Disconnected();
             if (OnEmptyQueue != null)

@@ -50,8 +50,8 @@ public class HeroSheet : MonoBehaviour
 
     public void ConfirmUnlock()
     {
-        SyncManager.Current().SyncHeroes();
         _hero.IsActive = true;
+        SyncManager.Current().SyncHeroes();
         MoneyManager.Current().Add(-UnlockCost);
         Get(_hero.Id);
         var hero = GetComponentsInChildren<HeroLevelDisplay>(true).SingleOrDefault(x => x.heroId == _hero.Id);

@@ -132,17 +132,20 @@ public class QuestManagerNew : MonoBehaviour
 
     private void DisplayQuests()
     {
-        if(PlayerInfo.PlayerData.ShortQuests.Any(q => q.CurrentSteps >= q.MaxSteps) || PlayerInfo.PlayerData.LongQuests.Any(q => q.CurrentSteps >= q.MaxSteps))
+        if(exclamationPoint != null)
         {
-            exclamationPoint.color = CustomColorUtility.Parse("14FF0BFF");
-        }
-        else if(PlayerInfo.PlayerData.ShortQuests.Any() || PlayerInfo.PlayerData.LongQuests.Any())
-        {
-            exclamationPoint.color = CustomColorUtility.Parse("FFB20BFF");
-        }
-        else
-        {
-            exclamationPoint.color = CustomColorUtility.Parse("898989FF");
+            if(PlayerInfo.PlayerData.ShortQuests.Any(q => q.CurrentSteps >= q.MaxSteps) || PlayerInfo.PlayerData.LongQuests.Any(q => q.CurrentSteps >= q.MaxSteps))
+            {
+                exclamationPoint.color = CustomColorUtility.Parse("14FF0BFF");
+            }
+            else if(PlayerInfo.PlayerData.ShortQuests.Any() || PlayerInfo.PlayerData.LongQuests.Any())
+            {
+                exclamationPoint.color = CustomColorUtility.Parse("FFB20BFF");
+            }
+            else
+            {
+                exclamationPoint.color = CustomColorUtility.Parse("898989FF");
+            }
         }
         
         for(var i=0; i<shortQuestLayouts.Length;i++)
