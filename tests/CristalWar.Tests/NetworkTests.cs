@@ -50,6 +50,23 @@ public class NetworkTests : PlayerTest
     private static void Send(GameAction.ACTION action, int x1 = 0, int y1 = 0, int x2 = 0, int y2 = 0) =>
         _ = Post("play/bran/actions", new GameAction { Action = action, XStart = x1, YStart = y1, XEnd = x2, YEnd = y2 }).Result;
 
+    // Bran ends his turn; waits until the player's turn has begun and its board is refilled
+    private void EndBransTurn()
+    {
+        Send(GameAction.ACTION.EndTurn);
+        var player1 = Find<Player>("GameManager/Player1");
+        WaitFor(() => GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready, tries: 300);
+    }
+
+    // The player swaps the first two different cristals of its bottom row; returns the first one's x
+    private int SwapOnMyBottomRow()
+    {
+        var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
+        var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
+        Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
+        return x;
+    }
+
     [Fact]
     public void Two_players_share_the_seed_and_each_board_replays_the_other_players_swap()
     {
@@ -67,12 +84,8 @@ public class NetworkTests : PlayerTest
         Assert.Contains("Execute SwitchCristals", Output.ToString());
         Assert.Equal((2, 4, 2, 3), (a.X, a.Y, b.X, b.Y)); // as the swap leaves them, before a line it makes breaks and falls
 
-        Send(GameAction.ACTION.EndTurn);
-        var player1 = Find<Player>("GameManager/Player1");
-        WaitFor(() => GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready, tries: 300);
-        var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
-        var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
-        Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
+        EndBransTurn();
+        var x = SwapOnMyBottomRow();
         var sent = JsonConvert.DeserializeObject<GameAction>(Get("play/bran/actions/2"));
         Assert.Equal((GameAction.ACTION.SwitchCristals, x, 0, x + 1, 0), (sent.Action, sent.XStart, sent.YStart, sent.XEnd, sent.YEnd));
     }
@@ -83,13 +96,9 @@ public class NetworkTests : PlayerTest
         Task<string> join = null;
         Online(opponent: () => join = Join());
         _ = join.Result;
-        Send(GameAction.ACTION.EndTurn);
-        var player1 = Find<Player>("GameManager/Player1");
-        WaitFor(() => GameManager.ActivePlayer == player1 && player1.state == Player.STATE.Ready, tries: 300);
+        EndBransTurn();
         Server.Stop();
-        var mine = Find<CristalManager>("GameManager/Player1/CristalManager").cristals;
-        var x = Enumerable.Range(0, 6).First(i => mine[i, 0].Type != mine[i + 1, 0].Type);
-        Run(FormattableString.Invariant($"drag {1.2f * x} 0 {1.2f * (x + 1)} 0"), "wait 2");
+        var x = SwapOnMyBottomRow();
 
         Server = new GameServer(Server.Port);
         Server.Start();
