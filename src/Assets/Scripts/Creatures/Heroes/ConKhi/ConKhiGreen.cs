@@ -21,37 +21,37 @@ public class ConKhiGreen : ConKhi
 		}
 		StartCoroutine(AnimateSpecial(delegate
 		{
-			Player componentInParent = hero.GetComponentInParent<Player>();
-			List<Cristal> list = new List<Cristal>();
-			Cristal[,] cristals = componentInParent.GetComponentInChildren<CristalManager>().cristals;
-			int length = cristals.GetLength(0);
-			int length2 = cristals.GetLength(1);
-			for (int i = 0; i < length; i++)
+			Player enemyPlayer = hero.GetComponentInParent<Player>();
+			List<Cristal> candidates = new List<Cristal>();
+			Cristal[,] cristals = enemyPlayer.GetComponentInChildren<CristalManager>().cristals;
+			int rows = cristals.GetLength(0);
+			int columns = cristals.GetLength(1);
+			for (int i = 0; i < rows; i++)
 			{
-				for (int j = 0; j < length2; j++)
+				for (int j = 0; j < columns; j++)
 				{
                     Cristal cristal = cristals[i, j];
 					if (cristal != null)
 					{
-						list.Add(cristal);
+						candidates.Add(cristal);
 					}
 				}
 			}
-            list = list.OrderBy((Cristal c) => GameManager.Random.Next()).ToList();
-			foreach (Cristal item in list.Take(3 + (IsAbove100() ? 1 : 0)))
+            candidates = candidates.OrderBy((Cristal c) => GameManager.Random.Next()).ToList();
+			foreach (Cristal cristal in candidates.Take(3 + (IsAbove100() ? 1 : 0)))
 			{
-				item.conKhiGreenDamage += 0.1f * SpecialPoints * Power;
-				item.conKhiGreenDuration = 2 + GetAdditionalDuration();
+				cristal.conKhiGreenDamage += 0.1f * SpecialPoints * Power;
+				cristal.conKhiGreenDuration = 2 + GetAdditionalDuration();
 				if (IsAbove75())
 				{
-					item.isDowngraded = true;
+					cristal.isDowngraded = true;
 				}
-				if (item.transform.Find("ConKhiGreenTrap") == null)
+				if (cristal.transform.Find("ConKhiGreenTrap") == null)
 				{
-					GameObject gameObject = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/ConKhiTrap", item.transform.position, Quaternion.identity);
-					gameObject.name = "ConKhiGreenTrap";
-					gameObject.transform.parent = item.transform;
-					gameObject.transform.localPosition = Vector3.zero;
+					GameObject trap = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/ConKhiTrap", cristal.transform.position, Quaternion.identity);
+					trap.name = "ConKhiGreenTrap";
+					trap.transform.parent = cristal.transform;
+					trap.transform.localPosition = Vector3.zero;
 				}
 			}
 			StartCoroutine(EndsAttack());

@@ -18,19 +18,19 @@ public class ConKhiPurple : ConKhi
 				{
 					proc.Removed = delegate(Hero h)
 					{
-						GameObject gameObject2 = h.transform.Find("ConKhiPurplePoison")?.gameObject;
-						if (gameObject2 != null)
+						GameObject effect = h.transform.Find("ConKhiPurplePoison")?.gameObject;
+						if (effect != null)
 						{
-							gameObject2.DestroySelf();
+							effect.DestroySelf();
 						}
 					};
 				}
 			}
 			hero.heroProcs.RemoveAll((Proc<Hero> p) => p.Name == "ConKhiPurplePoison", hero);
-			GameObject gameObject = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/ConKhiPoison", hero.transform.position, Quaternion.identity);
-			gameObject.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
-			gameObject.transform.parent = hero.transform;
-			gameObject.name = "ConKhiPurplePoison";
+			GameObject poisonEffect = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/ConKhiPoison", hero.transform.position, Quaternion.identity);
+			poisonEffect.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
+			poisonEffect.transform.parent = hero.transform;
+			poisonEffect.name = "ConKhiPurplePoison";
 			float amount = Mathf.Ceil(0.1f * SpecialPoints * Power);
 			Proc<Hero> poison = new Proc<Hero>
 			{
@@ -48,10 +48,10 @@ public class ConKhiPurple : ConKhi
 				{
 					DoConKhiPurplePoisonExplosion(h, poison.Debuff, poison.Duration);
 				}
-				GameObject gameObject2 = h.transform.Find("ConKhiPurplePoison")?.gameObject;
-				if (gameObject2 != null)
+				GameObject effect = h.transform.Find("ConKhiPurplePoison")?.gameObject;
+				if (effect != null)
 				{
-					gameObject2.DestroySelf();
+					effect.DestroySelf();
 				}
 			};
 			hero.heroProcs.Add(poison);
@@ -65,10 +65,10 @@ public class ConKhiPurple : ConKhi
 
 	private void DoConKhiPurplePoisonExplosion(Hero hero, float damage, int duration)
 	{
-		GameObject obj = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion5");
-		obj.transform.position = hero.transform.position;
-		obj.transform.localScale = 1.5f * Vector3.one;
-		Object.Destroy(obj, 0.533f);
+		GameObject explosion = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion5");
+		explosion.transform.position = hero.transform.position;
+		explosion.transform.localScale = 1.5f * Vector3.one;
+		Object.Destroy(explosion, 0.533f);
 		float damageValue = Mathf.Ceil(0.3f * damage * (float)duration);
 		Hero[] heroes = hero.GetComponentInParent<HeroManager>().Heroes;
 		if (Line > 0)

@@ -11,21 +11,21 @@ public class ConKhiRed : ConKhi
 	{
 		StartCoroutine(AnimateSpecial(delegate
 		{
-			Player componentInParent = hero.GetComponentInParent<Player>();
-			Transform transform = componentInParent.transform.Find("Dragon");
+			Player enemyPlayer = hero.GetComponentInParent<Player>();
+			Transform dragon = enemyPlayer.transform.Find("Dragon");
 			if (!IsAbove100())
 			{
-				componentInParent.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiRedPoison", componentInParent);
+				enemyPlayer.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiRedPoison", enemyPlayer);
 			}
-			GameObject obj = componentInParent.transform.Find("ConKhiRedPoison")?.gameObject;
-			GameObject original = obj;
-			if (original == null)
+			GameObject obj = enemyPlayer.transform.Find("ConKhiRedPoison")?.gameObject;
+			GameObject poisonEffect = obj;
+			if (poisonEffect == null)
 			{
-				original = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", transform.position, Quaternion.identity);
-				original.name = "ConKhiRedPoison";
-				original.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
-				original.transform.parent = componentInParent.transform;
-				original.transform.localRotation = transform.localRotation;
+				poisonEffect = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", dragon.position, Quaternion.identity);
+				poisonEffect.name = "ConKhiRedPoison";
+				poisonEffect.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
+				poisonEffect.transform.parent = enemyPlayer.transform;
+				poisonEffect.transform.localRotation = dragon.localRotation;
 			}
 			float amount = Mathf.Ceil(0.1f * SpecialPoints * Power);
 			Proc<Player> poison = new Proc<Player>
@@ -42,18 +42,18 @@ public class ConKhiRed : ConKhi
 				{
 					if (!p.procs.Any((Proc<Player> x) => x.Name == "ConKhiRedPoison" && x.Duration > 0))
 					{
-						GameObject gameObject2 = p.transform.Find("ConKhiRedPoison")?.gameObject;
-						if (gameObject2 != null)
+						GameObject effect = p.transform.Find("ConKhiRedPoison")?.gameObject;
+						if (effect != null)
 						{
-							gameObject2.transform.parent = null; // a new special looks for it before it is gone
-							gameObject2.DestroySelf();
+							effect.transform.parent = null; // a new special looks for it before it is gone
+							effect.DestroySelf();
 						}
 					}
 				},
 				Name = "ConKhiRedPoison",
 				Duration = 3 + GetAdditionalDuration()
 			};
-			componentInParent.procs.Add(poison);
+			enemyPlayer.procs.Add(poison);
 			StartCoroutine(EndsAttack());
 		}));
 	}

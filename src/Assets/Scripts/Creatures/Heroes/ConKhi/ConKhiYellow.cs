@@ -11,24 +11,24 @@ public class ConKhiYellow : ConKhi
 	{
 		StartCoroutine(AnimateSpecial(delegate
 		{
-			Player componentInParent = GetComponentInParent<Player>();
-			Transform transform = componentInParent.transform.Find("Dragon");
+			Player player = GetComponentInParent<Player>();
+			Transform dragon = player.transform.Find("Dragon");
 			if (!IsAbove100())
 			{
-				componentInParent.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiYellowHeal", componentInParent);
+				player.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiYellowHeal", player);
 			}
-			GameObject obj = componentInParent.transform.Find("ConKhiYellowHeal")?.gameObject;
-			GameObject original = obj;
-			if (original == null)
+			GameObject obj = player.transform.Find("ConKhiYellowHeal")?.gameObject;
+			GameObject healEffect = obj;
+			if (healEffect == null)
 			{
-				original = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", transform.position, Quaternion.identity);
-				original.name = "ConKhiYellowHeal";
-				original.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
-				original.transform.parent = componentInParent.transform;
-				original.transform.localRotation = transform.localRotation;
+				healEffect = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", dragon.position, Quaternion.identity);
+				healEffect.name = "ConKhiYellowHeal";
+				healEffect.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
+				healEffect.transform.parent = player.transform;
+				healEffect.transform.localRotation = dragon.localRotation;
 			}
 			float amount = Mathf.Ceil(0.1f * SpecialPoints * Power);
-			Proc<Player> poison = new Proc<Player>
+			Proc<Player> heal = new Proc<Player>
 			{
 				CallBack = delegate(Player p)
 				{
@@ -42,18 +42,18 @@ public class ConKhiYellow : ConKhi
 				{
 					if (!p.procs.Any((Proc<Player> x) => x.Name == "ConKhiYellowHeal" && x.Duration > 0))
 					{
-						GameObject gameObject2 = p.transform.Find("ConKhiYellowHeal")?.gameObject;
-						if (gameObject2 != null)
+						GameObject effect = p.transform.Find("ConKhiYellowHeal")?.gameObject;
+						if (effect != null)
 						{
-							gameObject2.transform.parent = null; // a new special looks for it before it is gone
-							gameObject2.DestroySelf();
+							effect.transform.parent = null; // a new special looks for it before it is gone
+							effect.DestroySelf();
 						}
 					}
 				},
 				Name = "ConKhiYellowHeal",
 				Duration = 3 + GetAdditionalDuration()
 			};
-			componentInParent.procs.Add(poison);
+			player.procs.Add(heal);
 			StartCoroutine(EndsAttack());
 		}));
 	}
