@@ -28,17 +28,17 @@ public class BoracBlue : Borac
         StartCoroutine(AnimateSpecial(() =>
         {
             float healing = Mathf.Ceil(0.075f * Power * GetMultiplier(attackPlayer, hero.Health > 0));
-            int cristalCount = 0;
+            int rezCount = 0;
             foreach(Hero h in GetComponentInParent<HeroManager>().Getheroes().OrderBy(h => GameManager.Random.Next()))
             {
-                if(h.Health > 0 || (IsAbove75() && cristalCount < SpecialPoints))
+                if(h.Health > 0 || (IsAbove75() && rezCount < SpecialPoints))
                 {
-                    cristalCount += h.Health > 0 ? 0 : 1;
+                    rezCount += h.Health > 0 ? 0 : 1;
                     overHeal += Mathf.Max(0, healing - (h.MaxHealth - h.Health));
                     DisplayHealingEffect(h, healing);
                 }
             }
-            StartCoroutine(CustomEndsAttack(cristalCount > 0));
+            StartCoroutine(CustomEndsAttack(rezCount > 0));
         }));
     }
     private IEnumerator CustomEndsAttack(bool hasRez)

@@ -33,11 +33,11 @@ public class KahinaBlue : Kahina
         }
         StartCoroutine(AnimateSpecial(() =>
         {
-            var requireHealingEffect = true;
+            var noneHealed = true;
 
             if (firstAlly.Health > 0 || IsAbove75())
             {
-                requireHealingEffect = false;
+                noneHealed = false;
                 StartCoroutine(DisplayHealingEffect(firstAlly, () => 
                 {
                     if(SpecialPoints < 2 || (secondAlly.Health <= 0 && !IsAbove75()))
@@ -50,11 +50,11 @@ public class KahinaBlue : Kahina
             {
                 if (secondAlly.Health > 0 || IsAbove75())
                 {
-                    requireHealingEffect = false;
+                    noneHealed = false;
                     StartCoroutine(DisplayHealingEffect(secondAlly, () => StartCoroutine(CustomEndsAttack())));
                 }
             }
-            if (requireHealingEffect)//if no ally needs healing
+            if (noneHealed)//if no ally needs healing
             {
                 StartCoroutine(CustomEndsAttack());
             }

@@ -20,10 +20,10 @@ public class NamuBlue : Namu
 
         StartCoroutine(AnimateSpecial(() =>
         {
-            bool atLeastOne = true;
+            bool noneHealed = true;
             if (firstAlly.Health > 0 || IsAbove75())
             {
-                atLeastOne = false;
+                noneHealed = false;
                 StartCoroutine(DisplayHealingEffect(firstAlly, () =>
                 {
                     if (SpecialPoints < 2 || (secondAlly.Health <= 0 && !IsAbove75()))
@@ -36,14 +36,14 @@ public class NamuBlue : Namu
             {
                 if (secondAlly.Health > 0 || IsAbove75())
                 {
-                    atLeastOne = false;
+                    noneHealed = false;
                     StartCoroutine(DisplayHealingEffect(secondAlly, () =>
                     {
                         StartCoroutine(CustomEndsAttack());
                     }));
                 }
             }
-            if (atLeastOne)
+            if (noneHealed)
             {
                 StartCoroutine(CustomEndsAttack());
             }

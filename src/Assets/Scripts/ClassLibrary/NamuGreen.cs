@@ -11,18 +11,18 @@ public class NamuGreen : Namu
 
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {
-        int SpecialTurn = 0;
-        var cristalArray = new List<Cristal>();
+        int cristalCount = 0;
+        var cristals = new List<Cristal>();
         foreach (Cristal cristal in hero.GetComponentInParent<Player>().GetComponentInChildren<CristalManager>().cristals)
         {
             if (cristal != null)
             {
-                cristalArray.Add(cristal);
+                cristals.Add(cristal);
             }
         }
-        cristalArray = cristalArray.OrderBy(c => GameManager.Random.Next()).ToList();
-        SpecialTurn = Mathf.CeilToInt((SpecialPoints > 1 ? 6 : 4) * GetMultiplier());
-        foreach (var cristal in cristalArray.Take(SpecialTurn))
+        cristals = cristals.OrderBy(c => GameManager.Random.Next()).ToList();
+        cristalCount = Mathf.CeilToInt((SpecialPoints > 1 ? 6 : 4) * GetMultiplier());
+        foreach (var cristal in cristals.Take(cristalCount))
         {
             cristal.isBlocked = 2;
             if (IsAbove75())

@@ -11,11 +11,11 @@ public class MistriBlue : Mistri
         {
             foreach (var ally in GetComponentInParent<HeroManager>().Getheroes().Where(h => h.Health > 0).OrderBy(h => h.Health).ThenBy(h => GameManager.Random.Next()).Take(SpecialPoints))
             {
-                var cristal = ally.transform.position.x / Mathf.Abs(ally.transform.position.x); //Cristal side to adjust the drone position if on the right side
-                var vector = new Vector3(0.95f * cristal, 0.2f, -0.1f); //Drone position
+                var side = ally.transform.position.x / Mathf.Abs(ally.transform.position.x); //Cristal side to adjust the drone position if on the right side
+                var offset = new Vector3(0.95f * side, 0.2f, -0.1f); //Drone position
                 var oldDrone = ally.GetComponentsInChildren<MistriDrone>().SingleOrDefault(d => d.name == "MistriBlueDrone");
                 CreateDrone(
-                    ally.transform.position + vector,
+                    ally.transform.position + offset,
                     "MistriBlueDrone",
                     GetModifiedCharges(10),
                     drone =>
