@@ -103,12 +103,12 @@ public class Hero : MonoBehaviour
                     sr.color = HeroColor.Value;
                 }
             }
-            var sr2 = GameObjectExtensions.FindChildRecursively(transform, "Projectile")?.GetComponentInChildren<SpriteRenderer>();
-            if (sr2 != null)
+            var projectileRenderer = GameObjectExtensions.FindChildRecursively(transform, "Projectile")?.GetComponentInChildren<SpriteRenderer>();
+            if (projectileRenderer != null)
             {
                 if (AttackColor != null)
                 {
-                    sr2.color = AttackColor.Value;
+                    projectileRenderer.color = AttackColor.Value;
                 }
             }
         }
@@ -186,18 +186,18 @@ public class Hero : MonoBehaviour
         }
         _hasChanged = true;
     }
-    public void AddSpecialPoints(int p)
+    public void AddSpecialPoints(int points)
     {
-        if (SpecialPoints < p)
+        if (SpecialPoints < points)
         {
-            SpecialPoints = Math.Min(p, 2);
+            SpecialPoints = Math.Min(points, 2);
         }
         _hasChanged = true;
     }
-    public void AddPower(float p, float health = 0, float damage = 0)
+    public void AddPower(float power, float health = 0, float damage = 0)
     {
         SoundEffectsManager.Current().Play("bouboules absobtion");
-        rawPower += p;
+        rawPower += power;
         if (damage > 0)
         {
             Damage(Mathf.Ceil(damage));
@@ -281,8 +281,8 @@ public class Hero : MonoBehaviour
 
     public virtual void Heal(float amount, bool displayHealingEffect = false)
     {
-        var miamProc = heroProcs.FirstOrDefault(p => p.Name == "ConKhiPurplePoison2");
-        if (miamProc != null)
+        var poisonProc = heroProcs.FirstOrDefault(p => p.Name == "ConKhiPurplePoison2");
+        if (poisonProc != null)
         {
             amount = amount * 0.5f;
         }
@@ -332,16 +332,16 @@ public class Hero : MonoBehaviour
         }
 
 
-        var damageTextGO = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/HealText");
-        damageTextGO.transform.position = transform.position;
-        foreach (var txt in damageTextGO.GetComponentsInChildren<TextMesh>())
+        var healTextGO = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/HealText");
+        healTextGO.transform.position = transform.position;
+        foreach (var txt in healTextGO.GetComponentsInChildren<TextMesh>())
         {
             txt.text = "+" + amount;
         }
         Vector3 end = transform.position + Vector3.up;
-        damageTextGO.GetComponent<MoveManager>().Move(end, () =>
+        healTextGO.GetComponent<MoveManager>().Move(end, () =>
         {
-            Destroy(damageTextGO);
+            Destroy(healTextGO);
         }, null, false);
 
         bool resurrect = Health <= 0;
@@ -443,11 +443,11 @@ public class Hero : MonoBehaviour
     {
         yield return new WaitForSeconds(tempAttackPrepDuration);
         SoundEffectsManager.Current().Play(AttackSound);
-        foreach (var item in animators)
+        foreach (var animator in animators)
         {
-            if (item.gameObject.activeSelf)
+            if (animator.gameObject.activeSelf)
             {
-                item.SetTrigger(_attackHash);
+                animator.SetTrigger(_attackHash);
             }
         }
 
@@ -559,13 +559,13 @@ public class Hero : MonoBehaviour
 
     public void DestroyWithExplosionCoroutine(GameObject source, float size, string explosionName, bool destroySource)
     {
-        var responsiveDestroy = PrefabManager.Instantiate<GameObject>($"Prefabs/Effects/{explosionName}");
-        responsiveDestroy.transform.position = new Vector3(source.transform.position.x, transform.position.y, source.transform.position.z);
-        responsiveDestroy.transform.localScale = size * Vector3.one;
+        var explosion = PrefabManager.Instantiate<GameObject>($"Prefabs/Effects/{explosionName}");
+        explosion.transform.position = new Vector3(source.transform.position.x, transform.position.y, source.transform.position.z);
+        explosion.transform.localScale = size * Vector3.one;
         if (destroySource)
         {
             Destroy(source);
         }
-        Destroy(responsiveDestroy, 0.533f);
+        Destroy(explosion, 0.533f);
     }
 }

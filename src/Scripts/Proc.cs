@@ -15,12 +15,12 @@ public class Proc<T>
 public class ProcList<T> : List<Proc<T>>
 {
 
-    public void RemoveAll(Predicate<Proc<T>> deleg, T owner)
+    public void RemoveAll(Predicate<Proc<T>> match, T owner)
     {      
         for(int i =0; i < Count; i++)
         {
             var proc = this[i];
-            if (deleg(proc))
+            if (match(proc))
             {
                 Remove(proc);
                 i--;

@@ -48,10 +48,10 @@ public class WhitePMPotionItem : PlayerItem
         {
             var offset = 3 * Random.insideUnitCircle;
             var pos3D = new Vector3(offset.x, offset.y);
-            var crystale = PrefabManager.Instantiate<GameObject>("Prefabs/GameCristals/CristalEnergy", hero.transform.position + pos3D, Quaternion.identity).GetComponent<GravityManager>();
-            crystale.transform.localScale *= 0.5f;
-            crystale.GetComponentInChildren<SpriteRenderer>().color = CristalManager.GetEnergyColor(hero.Type);
-            crystale.MoveTo(hero.gameObject, () =>
+            var energy = PrefabManager.Instantiate<GameObject>("Prefabs/GameCristals/CristalEnergy", hero.transform.position + pos3D, Quaternion.identity).GetComponent<GravityManager>();
+            energy.transform.localScale *= 0.5f;
+            energy.GetComponentInChildren<SpriteRenderer>().color = CristalManager.GetEnergyColor(hero.Type);
+            energy.MoveTo(hero.gameObject, () =>
             {
                 hero.AddPower(hero.MaxPower*0.003f);
             });

@@ -46,8 +46,8 @@ public abstract class PlayerItem : MonoBehaviour
         if (name == "Player1" && (ArcadeLevelManager.isArcadeMode || AIManager.IsNetwork))
         {
             var id = PlayerInfo.PlayerData.SelectedItem.Id;
-            var value = PlayerInfo.PlayerData.MyBag.FirstOrDefault(i => i.Id == id);
-            PlayerInfo.PlayerData.MyBag.Remove(value);
+            var bagItem = PlayerInfo.PlayerData.MyBag.FirstOrDefault(i => i.Id == id);
+            PlayerInfo.PlayerData.MyBag.Remove(bagItem);
 
             //S'il reste encore up de cete boost on laisse le selected comme il est sinon on le vires
             if (!PlayerInfo.PlayerData.MyBag.Any(i => i.Id == id))

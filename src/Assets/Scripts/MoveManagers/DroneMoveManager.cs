@@ -5,7 +5,7 @@ public class DroneMoveManager : MoveManager
 {
     public STATE state;
     bool up;
-    private float _elapsedTrime;
+    private float _elapsedTime;
     private Vector3? _referenceLocalPosition;
 
     public enum STATE
@@ -19,8 +19,8 @@ public class DroneMoveManager : MoveManager
         switch (state)
         {
             case STATE.Going:
-                _elapsedTrime += Time.deltaTime;
-                transform.position = Vector3.Lerp(transform.position, TargetPosition.Value, _elapsedTrime / Speed);
+                _elapsedTime += Time.deltaTime;
+                transform.position = Vector3.Lerp(transform.position, TargetPosition.Value, _elapsedTime / Speed);
                 if (transform.position == TargetPosition)
                 {
                     state = STATE.Stationary;
@@ -71,7 +71,7 @@ public class DroneMoveManager : MoveManager
     {
         base.Move(target, callBack, speed, accelerated);
         state = STATE.Going;
-        _elapsedTrime = 0;
+        _elapsedTime = 0;
         _referenceLocalPosition = null;
     }
 }

@@ -6,7 +6,7 @@ public class FadeIn : MonoBehaviour
     public float fadeSpeed;
     public Action callBack;
 
-    private float _a;
+    private float _alpha;
     private MeshColorParent[] _meshes;
 
     private void Start()
@@ -14,8 +14,8 @@ public class FadeIn : MonoBehaviour
         _meshes = GetComponentsInChildren<MeshColorParent>(true);
         if (_meshes?.Length > 0)
         {
-            _a = 0;
-            SetMeshColor(_a);
+            _alpha = 0;
+            SetMeshColor(_alpha);
         }
         else
         {
@@ -25,21 +25,21 @@ public class FadeIn : MonoBehaviour
 
     private void Update()
     {
-        _a = Math.Min(1, _a + fadeSpeed / 100);
-        SetMeshColor(_a);
-        if (_a >= 1)
+        _alpha = Math.Min(1, _alpha + fadeSpeed / 100);
+        SetMeshColor(_alpha);
+        if (_alpha >= 1)
         {
             callBack();
             Destroy(this);
         }
     }
 
-    private void SetMeshColor(float a)
+    private void SetMeshColor(float alpha)
     {
         foreach (var mesh in _meshes)
         {
             var color = mesh.color;
-            color.a = a;
+            color.a = alpha;
             mesh.color = color;
         }
     }
