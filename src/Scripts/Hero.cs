@@ -24,7 +24,7 @@ public class Hero : MonoBehaviour
     {
         get
         {
-            return (int)Math.Max(0d, Math.Min((double)MaxPower, Math.Ceiling((double)(rawPower * (1f + SpecialPoints * SpecialMultiplier)))));
+            return (int)Math.Max(0d, Math.Min(MaxPower, Math.Ceiling(rawPower * (1f + SpecialPoints * SpecialMultiplier))));
         }
     }
     public Hero AttackTarget;
@@ -509,8 +509,7 @@ public class Hero : MonoBehaviour
     }
     protected virtual GameObject InstantiateAttack(Vector3 position)
     {
-        var attackGameObject = Instantiate(attackPrefab, position,Quaternion.identity);
-        return attackGameObject;
+        return Instantiate(attackPrefab, position,Quaternion.identity);
     }
     
 
@@ -534,8 +533,7 @@ public class Hero : MonoBehaviour
 
     public void DestroyWithExplosion(GameObject source, bool destroySource = true, float? size = null)
     {
-        var explosionName = GetExplosionName();
-        DestroyWithExplosion(source, explosionName, destroySource, size);
+        DestroyWithExplosion(source, GetExplosionName(), destroySource, size);
 
     }
     public void DestroyWithExplosion(GameObject source, string explosionName, bool destroySource = true, float? size = null)

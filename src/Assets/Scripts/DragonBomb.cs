@@ -63,8 +63,7 @@ public class DragonBomb : DragonPower
       if (0 <= i && i < xMax
           && 0 <= j && j < yMax)
       {
-        var c = _player.cristalManager.cristals[i, j];
-        if(c)
+        if(_player.cristalManager.cristals[i, j])
         {
           destroyedCristalCount++;
           _player.cristalManager.DestroyCristal(i, j);

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class MistriRed : Mistri
 {
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("FF0000FF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("FF0000FF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("FF0000FF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("FF0000FF");
     
 
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class MistriYellow : Mistri
 {
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("FFFF00FF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("FFFF00FF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("FFFF00FF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("FFFF00FF");
     
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {

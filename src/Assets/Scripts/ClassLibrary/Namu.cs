@@ -17,8 +17,7 @@ public class Namu : Hero
 
     protected override GameObject InstantiateAttack(Vector3 position)
     {
-        GameObject attack;
-        attack = PrefabManager.Instantiate("Prefabs/Heroes/Ttalgi Namu Attack");
+        GameObject attack = PrefabManager.Instantiate("Prefabs/Heroes/Ttalgi Namu Attack");
         attack.transform.position = position;
         attack.GetComponentInChildren<SpriteRenderer>().color = AttackColor.Value;
         return attack;

@@ -5,8 +5,8 @@ using UnityEngine;
 public class NamuBlue : Namu
 {
     float rezWaitTime;
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("0080FFFF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("0080FFFF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("0080FFFF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("0080FFFF");
     
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 public class NamuGreen : Namu
 {
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("00FF00FF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("00FF00FF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("00FF00FF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("00FF00FF");
     
 
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class NamuPurple : Namu
 {
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("992BDEFF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("992BDEFF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("992BDEFF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("992BDEFF");
     
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class NamuRed : Namu
 {
-    protected override System.Nullable<UnityEngine.Color> AttackColor => CustomColorUtility.Parse("FF0000FF");
-    protected override System.Nullable<UnityEngine.Color> HeroColor => CustomColorUtility.Parse("FF0000FF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("FF0000FF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("FF0000FF");
     
     public float damageDuration = default;
 

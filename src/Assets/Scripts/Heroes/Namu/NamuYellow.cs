@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class NamuYellow : Namu
 {
-    protected override System.Nullable<Color> AttackColor => CustomColorUtility.Parse("FFFF00FF");
-    protected override System.Nullable<Color> HeroColor => CustomColorUtility.Parse("FFFF00FF");
+    protected override Color? AttackColor => CustomColorUtility.Parse("FFFF00FF");
+    protected override Color? HeroColor => CustomColorUtility.Parse("FFFF00FF");
 
     protected override void ExecuteFirstSpecial(bool attackPlayer, Hero hero)
     {

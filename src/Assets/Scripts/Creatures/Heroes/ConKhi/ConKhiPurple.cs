@@ -69,7 +69,7 @@ public class ConKhiPurple : ConKhi
 		explosion.transform.position = hero.transform.position;
 		explosion.transform.localScale = 1.5f * Vector3.one;
 		Object.Destroy(explosion, 0.533f);
-		float damageValue = Mathf.Ceil(0.3f * damage * (float)duration);
+		float damageValue = Mathf.Ceil(0.3f * damage * duration);
 		Hero[] heroes = hero.GetComponentInParent<HeroManager>().Heroes;
 		if (Line > 0)
 		{

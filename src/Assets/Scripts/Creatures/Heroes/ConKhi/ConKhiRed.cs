@@ -17,8 +17,7 @@ public class ConKhiRed : ConKhi
 			{
 				enemyPlayer.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiRedPoison", enemyPlayer);
 			}
-			GameObject obj = enemyPlayer.transform.Find("ConKhiRedPoison")?.gameObject;
-			GameObject poisonEffect = obj;
+			GameObject poisonEffect = enemyPlayer.transform.Find("ConKhiRedPoison")?.gameObject;
 			if (poisonEffect == null)
 			{
 				poisonEffect = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", dragon.position, Quaternion.identity);

@@ -17,8 +17,7 @@ public class ConKhiYellow : ConKhi
 			{
 				player.procs.RemoveAll((Proc<Player> p) => p.Name == "ConKhiYellowHeal", player);
 			}
-			GameObject obj = player.transform.Find("ConKhiYellowHeal")?.gameObject;
-			GameObject healEffect = obj;
+			GameObject healEffect = player.transform.Find("ConKhiYellowHeal")?.gameObject;
 			if (healEffect == null)
 			{
 				healEffect = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/DragonHoT", dragon.position, Quaternion.identity);
