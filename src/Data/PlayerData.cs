@@ -116,7 +116,7 @@ public class PlayerData
 
     }
 
-    private void Check(int id, string name, string prefabName, string cristalPrefabName, string lClass, Color color, string special, string[] talentDescriptions, bool active = true, double cost = 0)
+    private void Check(int id, string name, string prefabName, string cristalPrefabName, string heroClass, Color color, string special, string[] talentDescriptions, bool active = true, double cost = 0)
     {
         var hero = this.AllHeroes.FirstOrDefault(h => h.Id == id);
         if (hero == null)
@@ -127,10 +127,10 @@ public class PlayerData
                 Level = 1,
                 IsActive = active,
             };
-            var temp = this.AllHeroes.ToList();
-            temp.Add(hero);
+            var heroes = this.AllHeroes.ToList();
+            heroes.Add(hero);
 
-            this.AllHeroes = temp.OrderBy(h => h.Id).ToArray();
+            this.AllHeroes = heroes.OrderBy(h => h.Id).ToArray();
         }
         if (hero.Level == 0)
         {
@@ -142,7 +142,7 @@ public class PlayerData
         }
 
         hero.Name = name;
-        hero.Class = lClass;
+        hero.Class = heroClass;
         hero.PrefabName = prefabName;
         hero.CristalPrefabName = cristalPrefabName;
         hero.Color = color;
@@ -678,10 +678,10 @@ public class PlayerData
         var toKeep = new List<ItemData>();
         foreach (var item in this.MyBag)
         {
-            var temp = this.AllItems.SingleOrDefault(i => i.Id == item.Id);
-            if (temp != null)
+            var knownItem = this.AllItems.SingleOrDefault(i => i.Id == item.Id);
+            if (knownItem != null)
             {
-                toKeep.Add(temp);
+                toKeep.Add(knownItem);
             }
         }
 

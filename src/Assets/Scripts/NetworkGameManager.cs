@@ -262,8 +262,8 @@ public class NetworkGameManager : GameManager
 
         InitializePlayer(Player1, JsonPlayer.Get(null));
 
-        var invertPlayer = GameManager.Random.Next(100) >= 50;
-        InitializeGame(invertPlayer);
+        var playSecond = GameManager.Random.Next(100) >= 50;
+        InitializeGame(playSecond);
     }
 
     private void InitializePlayer(Player player, JsonPlayer data)
@@ -301,10 +301,10 @@ public class NetworkGameManager : GameManager
         QueuedAction(delegate
          {
              Debug.Log("Execute SwitchCristals");
-             var mng = GameManager.ActivePlayer.cristalManager;
-             mng.SelectStartCristal(action.XStart.Value, action.YStart.Value);
-             mng.SelectEndCristal(action.XEnd.Value, action.YEnd.Value);
-             mng.SwitchCristalsAndCheckMatches();
+             var cristalManager = GameManager.ActivePlayer.cristalManager;
+             cristalManager.SelectStartCristal(action.XStart.Value, action.YStart.Value);
+             cristalManager.SelectEndCristal(action.XEnd.Value, action.YEnd.Value);
+             cristalManager.SwitchCristalsAndCheckMatches();
          });
     }
 
@@ -313,10 +313,10 @@ public class NetworkGameManager : GameManager
         QueuedAction(delegate
         {
             Debug.Log("Execute SwitchHeroes");
-            var mng = GameManager.ActivePlayer.heroManager;
-            mng.SelectFirstHero(action.XStart.Value);
-            mng.SelectTargetHero(action.XEnd.Value);
-            mng.TrySwitchHeroes();
+            var heroManager = GameManager.ActivePlayer.heroManager;
+            heroManager.SelectFirstHero(action.XStart.Value);
+            heroManager.SelectTargetHero(action.XEnd.Value);
+            heroManager.TrySwitchHeroes();
         });
     }
 

@@ -8,24 +8,24 @@ public class QuestDisplayer : MonoBehaviour {
 
     public GameObject panel;
 
-    public void MakeQuestsProgress(GameManager gm) {
+    public void MakeQuestsProgress(GameManager gameManager) {
 
         int i = 0;
 
         // parcourir les quetes courtes et regarder si elles avancent
         for (int j = 0; j < PlayerInfo.PlayerData.ShortQuests.Count; j++) {
             DailyQuest quest = PlayerInfo.PlayerData.ShortQuests[j];
-            if (quest.WillQuestProgress(gm)) {
+            if (quest.WillQuestProgress(gameManager)) {
                 //la quête a avancé, on la track
-                quest.CompleteQuest(gm);
+                quest.CompleteQuest(gameManager);
                 Transform parent = panel.transform.FindChildRecursively($"Quest{++i}");
-                QuestElement q = PrefabManager.Instantiate<GameObject>("Prefabs/Quests/ShortQuest",
+                QuestElement element = PrefabManager.Instantiate<GameObject>("Prefabs/Quests/ShortQuest",
                     parent).GetComponent<QuestElement>();
-                q.SetDesc(quest.Text);
-                q.SetReward(quest.Reward);
-                q.SetSteps(quest.CurrentSteps, quest.MaxSteps);
+                element.SetDesc(quest.Text);
+                element.SetReward(quest.Reward);
+                element.SetSteps(quest.CurrentSteps, quest.MaxSteps);
                 if (quest.CurrentSteps >= quest.MaxSteps)
-                    q.AddRewardEvent(() => RewardQuest(true, quest.Token, parent));
+                    element.AddRewardEvent(() => RewardQuest(true, quest.Token, parent));
                 
                 parent.gameObject.SetActive(true);
                 panel.transform.FindChildRecursively($"Left chain {i}").gameObject.SetActive(true);
@@ -36,16 +36,16 @@ public class QuestDisplayer : MonoBehaviour {
         // parcourir les quetes longues et regarder si elles avancent
         for (int j = 0; j < PlayerInfo.PlayerData.LongQuests.Count; j++) {
             DailyQuest quest = PlayerInfo.PlayerData.LongQuests[j];
-            if (quest.WillQuestProgress(gm)) {
+            if (quest.WillQuestProgress(gameManager)) {
                 //la quête a avancé, on la track
-                quest.CompleteQuest(gm);
+                quest.CompleteQuest(gameManager);
                 Transform parent = panel.transform.FindChildRecursively($"Quest{++i}");
-                QuestElement q = PrefabManager.Instantiate<GameObject>("Prefabs/Quests/LongQuest",
+                QuestElement element = PrefabManager.Instantiate<GameObject>("Prefabs/Quests/LongQuest",
                     parent).GetComponent<QuestElement>();
-                q.SetDesc(quest.Text);
-                q.SetSteps(quest.CurrentSteps, quest.MaxSteps);
+                element.SetDesc(quest.Text);
+                element.SetSteps(quest.CurrentSteps, quest.MaxSteps);
                 if (quest.CurrentSteps >= quest.MaxSteps) {
-                    q.AddRewardEvent(() => RewardQuest(false, quest.Token, parent));
+                    element.AddRewardEvent(() => RewardQuest(false, quest.Token, parent));
                 }
                 
                 parent.gameObject.SetActive(true);

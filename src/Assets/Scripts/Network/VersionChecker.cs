@@ -32,8 +32,8 @@ public class VersionChecker : MonoBehaviour
         {
             if (string.IsNullOrEmpty(_client.error))
             {
-                var versionStatus = _client.text.Replace("\"", string.Empty);
-                if (!string.IsNullOrEmpty(versionStatus) && versionStatus != Application.version)
+                var serverVersion = _client.text.Replace("\"", string.Empty);
+                if (!string.IsNullOrEmpty(serverVersion) && serverVersion != Application.version)
                 {
                     Error = true;
                     Text.enabled = true;

@@ -12,7 +12,7 @@ public class JsonPlayer
 
     public static JsonPlayer Get(string connectionId = null)
     {
-        var json = new JsonPlayer
+        var player = new JsonPlayer
         {
             PlayerId = connectionId,
             PlayerName = PlayerInfo.PlayerData.Name,
@@ -26,12 +26,12 @@ public class JsonPlayer
 
         for (var i = 0; i < 4; i++)
         {
-            json.Team[i] = new JsonHero
+            player.Team[i] = new JsonHero
             {
                 Id = PlayerInfo.PlayerData.TeamHeroes[i].Id,
                 Talents = PlayerInfo.PlayerData.TeamHeroes[i].NewTalents
             };
         }
-        return json;
+        return player;
     }
 }

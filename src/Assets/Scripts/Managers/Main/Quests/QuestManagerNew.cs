@@ -98,9 +98,9 @@ public class QuestManagerNew : MonoBehaviour
                     }
                 }
 
-                SyncManager.Current().SyncCurrentData(true, (b, s) => 
+                SyncManager.Current().SyncCurrentData(true, (synced, message) => 
                 {
-                    _isSync = b;
+                    _isSync = synced;
                     callback?.Invoke();
                 });
             }
