@@ -270,11 +270,7 @@ public class NetworkGameManager : GameManager
     {
         ((NetworkPlayer)player).Initialize(data);
 
-        string playerName;
-
-        playerName = data.PlayerName;
-
-        player.SetName(playerName);
+        player.SetName(data.PlayerName);
     }
 
     private void StartGame()

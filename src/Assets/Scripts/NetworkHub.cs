@@ -28,11 +28,11 @@ public class NetworkHub : MonoBehaviour
 
     private bool _isPosting;
 
-    private System.Action _resetProxy;
+    private Action _resetProxy;
 
     private Dictionary<string, List<Action<object>>> _subscriptions = new Dictionary<string, List<Action<object>>>();
 
-    private Queue<System.Action> _postQueue = new Queue<System.Action>();
+    private Queue<Action> _postQueue = new Queue<Action>();
 
     private string BaseUrl = string.Format("{0}game/", Globals.SERVER_BASE_URL);
 
@@ -155,7 +155,7 @@ public class NetworkHub : MonoBehaviour
         ResetProxy(null);
     }
 
-    public void ResetProxy(System.Action callback = null)
+    public void ResetProxy(Action callback = null)
     {
         _resetProxy = callback ?? delegate { };
     }
@@ -180,12 +180,12 @@ public class NetworkHub : MonoBehaviour
         });
     }
 
-    public void Subscribe(string method, System.Action callback)
+    public void Subscribe(string method, Action callback)
     {
         AddSubscription(method, o => callback());
     }
 
-    public void Subscribe<T>(string method, System.Action<T> callback) where T : class
+    public void Subscribe<T>(string method, Action<T> callback) where T : class
     {
         if (typeof(T) == typeof(string))
         {

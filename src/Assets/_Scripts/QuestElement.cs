@@ -10,7 +10,7 @@ public class QuestElement : MonoBehaviour
     public Text reward;
     public void SetSteps(int current, int max)
     {
-        stepBackground.fillAmount = (float)current / (float)max;
+        stepBackground.fillAmount = (float)current / max;
         stepNumber.text = $"{current} / {max}";
     }
 
