@@ -37,7 +37,7 @@ public class NetworkPlayer : Player
         heroManager.InitializeHeroes(ref heroesData);
         cristalManager.InitializeCristals(heroesData);
 
-        // Intitializing life bar value
+        // Initializing life bar value
         lifeManager.maxValue = maxHealth = 2 * (int)heroesData.Average(h => h.MaxLife);
         currentHealth = (float)Math.Floor(maxHealth * 3f / 4f);
         lifeManager.value = currentHealth;
