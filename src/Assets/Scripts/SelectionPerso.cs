@@ -215,10 +215,10 @@ public class SelectionPerso : MonoBehaviour
 
     private void CheckTeam(HeroData[] heroes, int? index = null)
     {
-        List<string> list = new List<string>();
+        List<string> usedColors = new List<string>();
         if (index != null)
         {
-            list.Add(heroes[index.Value].CristalPrefabName);
+            usedColors.Add(heroes[index.Value].CristalPrefabName);
         }
         for (int i = 0; i < heroes.Length; i++)
         {
@@ -233,7 +233,7 @@ public class SelectionPerso : MonoBehaviour
                 continue;
             }
 
-            if (list.Contains(prefabName))
+            if (usedColors.Contains(prefabName))
             {
                 if (IsGuest)
                 {
@@ -246,7 +246,7 @@ public class SelectionPerso : MonoBehaviour
             }
             else
             {
-                list.Add(prefabName);
+                usedColors.Add(prefabName);
             }
         }
     }

@@ -168,17 +168,17 @@ public class Navigation : MonoBehaviour
 
 		if (show && loadingTransform == null)
 		{
-			var prefab = PrefabManager.Instantiate<GameObject>("Prefabs/LoadingPanel", dynamicCanvas);
-			prefab.name = "LoadingPanel";
+			var loadingPanel = PrefabManager.Instantiate<GameObject>("Prefabs/LoadingPanel", dynamicCanvas);
+			loadingPanel.name = "LoadingPanel";
 			if (animatedLogo)
 			{
-				prefab.transform.FindChildRecursively("Tricks Label").gameObject.SetActive(false);
-				prefab.transform.FindChildRecursively("Tricks").gameObject.SetActive(false);
+				loadingPanel.transform.FindChildRecursively("Tricks Label").gameObject.SetActive(false);
+				loadingPanel.transform.FindChildRecursively("Tricks").gameObject.SetActive(false);
 			}
 			else
 			{
-				prefab.transform.GetChild(0).gameObject.SetActive(false);
-				prefab.transform.GetChild(UnityEngine.Random.Range(1, 7)).gameObject.SetActive(true);
+				loadingPanel.transform.GetChild(0).gameObject.SetActive(false);
+				loadingPanel.transform.GetChild(UnityEngine.Random.Range(1, 7)).gameObject.SetActive(true);
 			}
 		}
 		else if (!show && loadingTransform != null)

@@ -79,17 +79,17 @@ public static class GameObjectExtensions
 
     public static GameObject[] FindGameObjectsWithTag(string tag)
     {
-        var column = new System.Collections.Generic.List<GameObject>();
+        var found = new System.Collections.Generic.List<GameObject>();
         foreach (var go in Resources.FindObjectsOfTypeAll<GameObject>().Where(x => x.tag == tag))
         {
-            column.Add(go);
+            found.Add(go);
         }
-        return column.ToArray();
+        return found.ToArray();
     }
 
-    public static void ExecuteAfter(this MonoBehaviour go, Action callback, float seconds)
+    public static void ExecuteAfter(this MonoBehaviour behaviour, Action callback, float seconds)
     {
-        go.StartCoroutine(ExecuteAfter(callback, seconds));
+        behaviour.StartCoroutine(ExecuteAfter(callback, seconds));
     }
 
     private static IEnumerator ExecuteAfter(Action callback, float seconds)
@@ -98,9 +98,9 @@ public static class GameObjectExtensions
         callback();
     }
 
-    public static void ExecuteAfterEndOfFrame(this MonoBehaviour go, Action callback)
+    public static void ExecuteAfterEndOfFrame(this MonoBehaviour behaviour, Action callback)
     {
-        go.StartCoroutine(ExecuteAfterEndOfFrame(callback));
+        behaviour.StartCoroutine(ExecuteAfterEndOfFrame(callback));
     }
 
     private static IEnumerator ExecuteAfterEndOfFrame(Action callback)

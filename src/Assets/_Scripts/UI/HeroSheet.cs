@@ -21,11 +21,11 @@ public class HeroSheet : MonoBehaviour
         baseTransform = transform.Find("fiche perso").Find("content");
     }
 
-    public void Get(int i)
+    public void Get(int heroId)
     {
-        Debug.Log($"Getting hero {i}");
+        Debug.Log($"Getting hero {heroId}");
         SoundEffectsManager.Current().Play("panneau selection");
-        _hero = PlayerInfo.PlayerData.AllHeroes.First(h => h.Id == i);
+        _hero = PlayerInfo.PlayerData.AllHeroes.First(h => h.Id == heroId);
         DisplayHeroInfo();
     }
 
@@ -72,12 +72,12 @@ public class HeroSheet : MonoBehaviour
         txt = baseTransform.FindChildRecursively("PO chiffre").GetComponent<Text>();
         txt.text = _hero.MaxPower.ToString();
         txt = baseTransform.FindChildRecursively("talents chiffre").GetComponent<Text>();
-        var i = _hero.MaxTalents - _hero.NewTalents.Sum();
-        txt.text = i > 0 ? $"<color=\"red\">{i}</color>" : i.ToString();
+        var usableTalents = _hero.MaxTalents - _hero.NewTalents.Sum();
+        txt.text = usableTalents > 0 ? $"<color=\"red\">{usableTalents}</color>" : usableTalents.ToString();
         txt.supportRichText = true;
-        var back = baseTransform.FindChildRecursively("barre xp fond");
-        back.GetComponent<Image>().fillAmount = _hero.OnGoingXP / (float)_hero.NextLevelXP;
-        back.GetComponentInChildren<Text>().text = $"{_hero.OnGoingXP} / {_hero.NextLevelXP}";
+        var xpBar = baseTransform.FindChildRecursively("barre xp fond");
+        xpBar.GetComponent<Image>().fillAmount = _hero.OnGoingXP / (float)_hero.NextLevelXP;
+        xpBar.GetComponentInChildren<Text>().text = $"{_hero.OnGoingXP} / {_hero.NextLevelXP}";
         var colorImages = baseTransform.Find("1 planche").Find("planches").Find("planche 1").Find("contenent").Find("boutons pouvoirs");
         colorImages.Find("boutons pouvoirs pretresse").gameObject.SetActive(_hero.Name == "Kahina");
         colorImages.Find("boutons pouvoirs war").gameObject.SetActive(_hero.Name == "Borac");
@@ -98,18 +98,18 @@ public class HeroSheet : MonoBehaviour
 
         //affichage du bon prefab
         var front = baseTransform.FindChildRecursively("cristaux");
-        var back2 = baseTransform.FindChildRecursively("arbre 1");
+        var back = baseTransform.FindChildRecursively("arbre 1");
         var blueFront = front.Find("cristal bleu").gameObject;
         var yellowFront = front.Find("cristal jaune").gameObject;
         var redFront = front.Find("cristal rouge").gameObject;
         var greenFront = front.Find("cristal vert").gameObject;
         var purpleFront = front.Find("cristal violet").gameObject;
 
-        var redBack = back2.Find("fonds rouge").gameObject;
-        var blueBack = back2.Find("fonds bleu").gameObject;
-        var greenBack = back2.Find("fonds vert").gameObject;
-        var purpleBack = back2.Find("fonds violet").gameObject;
-        var yellowBack = back2.Find("fonds jaune").gameObject;
+        var redBack = back.Find("fonds rouge").gameObject;
+        var blueBack = back.Find("fonds bleu").gameObject;
+        var greenBack = back.Find("fonds vert").gameObject;
+        var purpleBack = back.Find("fonds violet").gameObject;
+        var yellowBack = back.Find("fonds jaune").gameObject;
 
         var background = (Transform)null;
         switch (_hero.CristalPrefabName)
@@ -191,7 +191,7 @@ public class HeroSheet : MonoBehaviour
         }
 
         background.Find("barre lvl").GetComponent<Image>().fillAmount = _hero.Level / 100f;
-        back.GetComponent<Image>().color = background.Find("barre lvl").GetComponent<Image>().color;
+        xpBar.GetComponent<Image>().color = background.Find("barre lvl").GetComponent<Image>().color;
 
         background.Find("boutons pouvoirs").Find("pouvoir 4").gameObject.SetActive(_hero.Level >= 100);
         background.Find("boutons pouvoirs").Find("pouvoir 3").gameObject.SetActive(_hero.Level >= 75);
@@ -270,7 +270,7 @@ public class HeroSheet : MonoBehaviour
     public void DisplayTalent(int talentId)
     {
         _selectedTalent = talentId;
-        var buttons = baseTransform.Find("explication heros");
+        var explanation = baseTransform.Find("explication heros");
         if (talentId >= 0)
         {
             SoundEffectsManager.Current().Play("talents selection");
@@ -278,7 +278,7 @@ public class HeroSheet : MonoBehaviour
         switch (talentId)
         {
             case -1:
-                InitializeTalentInfo(-1, buttons, string.Empty, 0, Translator.Get(_hero.SpecialOne));
+                InitializeTalentInfo(-1, explanation, string.Empty, 0, Translator.Get(_hero.SpecialOne));
                 break;
             case 0:
             case 1:
@@ -287,14 +287,14 @@ public class HeroSheet : MonoBehaviour
             case 4:
             case 5:
             case 6:
-                InitializeTalentInfo(talentId, buttons, Translator.Get($"[Talent{talentId}Title]"),
+                InitializeTalentInfo(talentId, explanation, Translator.Get($"[Talent{talentId}Title]"),
                     _hero.NewTalents[talentId], Translator.Get($"[Talent{talentId}]"));
                 break;
             case 7:
             case 8:
             case 9:
             case 10:
-                InitializeTalentInfo(talentId, buttons, Translator.Get("[Power]") + $" {talentId - 6}",
+                InitializeTalentInfo(talentId, explanation, Translator.Get("[Power]") + $" {talentId - 6}",
                     _hero.Level >= 25 * (talentId - 6) ? 1 : 0, _hero.TalentDescriptions[talentId - 7]);
                 break;
         }
