@@ -101,7 +101,7 @@ public class SelectionPerso : MonoBehaviour
         Description.text = hero.SpecialOne;
         foreach (Image bar in BarresXp)
         {
-            bar.fillAmount = (float)hero.OnGoingXP / hero.NextLevelXP;
+            bar.fillAmount = hero.OnGoingXP / hero.NextLevelXP;
         }
     }
 

@@ -72,7 +72,7 @@ public class XPDisplayer : MonoBehaviour
         _levelLabel.text = Translator.Get("[Lv. ]");
         _levelNumber.text = _hero.Level.ToString();
         _xpLabel.text = string.Format(" {0} / {1} ", Math.Floor(_hero.OnGoingXP), _hero.NextLevelXP);
-        _xpBar.fillAmount = (float)(_hero.OnGoingXP / _hero.NextLevelXP);
+        _xpBar.fillAmount = _hero.OnGoingXP / _hero.NextLevelXP;
     }
 
     private Color GetFrameColor(string cristalPrefabName)

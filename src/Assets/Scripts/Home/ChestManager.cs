@@ -63,7 +63,7 @@ public class ChestManager : MonoBehaviour
         }
 
         var isBagFull = IsBagFull(item);
-        if (IsBagFull(item))
+        if (isBagFull)
         {
             PrefabManager.Instantiate<GameObject>("Prefabs/Items/Cristal", _itemParent);
             count = Mathf.RoundToInt(count * item.Cost * 0.67f);

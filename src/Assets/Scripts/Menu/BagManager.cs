@@ -82,7 +82,7 @@ public class BagManager : MonoBehaviour
 
                 if (item != null)
                 {
-                    var obj = PrefabManager.Instantiate<GameObject>(string.Format("Prefabs/Items/{0}", item.PrefabName), slot);
+                    PrefabManager.Instantiate<GameObject>(string.Format("Prefabs/Items/{0}", item.PrefabName), slot);
                     var itemCount = items.Count();
                     if (itemCount > 1)
                     {
@@ -99,7 +99,7 @@ public class BagManager : MonoBehaviour
 
                 if (MyBagSize != null && j > MyBagSize)
                 {
-                    var locker = PrefabManager.Instantiate<GameObject>("Prefabs/Items/Lock", slot);
+                    PrefabManager.Instantiate<GameObject>("Prefabs/Items/Lock", slot);
                 }
             }
         }

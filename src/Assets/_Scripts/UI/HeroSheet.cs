@@ -76,7 +76,7 @@ public class HeroSheet : MonoBehaviour
         txt.text = usableTalents > 0 ? $"<color=\"red\">{usableTalents}</color>" : usableTalents.ToString();
         txt.supportRichText = true;
         var xpBar = baseTransform.FindChildRecursively("barre xp fond");
-        xpBar.GetComponent<Image>().fillAmount = _hero.OnGoingXP / (float)_hero.NextLevelXP;
+        xpBar.GetComponent<Image>().fillAmount = _hero.OnGoingXP / _hero.NextLevelXP;
         xpBar.GetComponentInChildren<Text>().text = $"{_hero.OnGoingXP} / {_hero.NextLevelXP}";
         var colorImages = baseTransform.Find("1 planche").Find("planches").Find("planche 1").Find("contenent").Find("boutons pouvoirs");
         colorImages.Find("boutons pouvoirs pretresse").gameObject.SetActive(_hero.Name == "Kahina");
