@@ -148,17 +148,17 @@ public class CristalManager : MonoBehaviour
                     }
                     if (cristal.conKhiGreenDuration != null)
                     {
-                        var go = cristal.transform.Find("ConKhiGreenTrap")?.gameObject;
-                        go?.SetActive(true);
+                        var trap = cristal.transform.Find("ConKhiGreenTrap")?.gameObject;
+                        trap?.SetActive(true);
                         cristal.conKhiGreenDuration--;
                         if (cristal.conKhiGreenDuration.Value <= 0)
                         {
                             cristal.conKhiGreenDuration = null;
                             cristal.conKhiGreenDamage = 0;
 
-                            if (go != null)
+                            if (trap != null)
                             {
-                                UnityEngine.Object.Destroy(go);
+                                UnityEngine.Object.Destroy(trap);
                             }
                         }
                     }
@@ -418,22 +418,22 @@ public class CristalManager : MonoBehaviour
         var h = this.cristals.GetLength(1);
         if (cols == null || !cols.Any())
         {
-            var tmp = new List<int>();
+            var allCols = new List<int>();
             for (int x = 0; x < this.cristals.GetLength(0); x++)
             {
-                tmp.Add(x);
+                allCols.Add(x);
             }
-            cols = tmp;
+            cols = allCols;
         }
-        var matchs = new List<Cristal>();
+        var matches = new List<Cristal>();
         foreach (var x in cols)
         {
-            matchs.Clear();
+            matches.Clear();
             for (int y = 0; y < h; y++)
             {
-                changed |= CheckMatch(x, y, matchs);
+                changed |= CheckMatch(x, y, matches);
             }
-            changed |= this.AffectWeight(matchs);
+            changed |= this.AffectWeight(matches);
         }
         return changed;
     }
@@ -444,30 +444,30 @@ public class CristalManager : MonoBehaviour
         var w = this.cristals.GetLength(0);
         if (rows == null || !rows.Any())
         {
-            var tmp = new List<int>();
+            var allRows = new List<int>();
             for (int y = 0; y < this.cristals.GetLength(1); y++)
             {
-                tmp.Add(y);
+                allRows.Add(y);
             }
-            rows = tmp;
+            rows = allRows;
         }
-        var matchs = new List<Cristal>();
+        var matches = new List<Cristal>();
         foreach (var y in rows)
         {
-            matchs.Clear();
+            matches.Clear();
             for (int x = 0; x < w; x++)
             {
-                changed |= CheckMatch(x, y, matchs);
+                changed |= CheckMatch(x, y, matches);
             }
-            changed |= this.AffectWeight(matchs);
+            changed |= this.AffectWeight(matches);
         }
         return changed;
     }
 
-    private bool CheckMatch(int i, int j, List<Cristal> matches)
+    private bool CheckMatch(int x, int y, List<Cristal> matches)
     {
         var changed = false;
-        var cur = this.cristals[i, j];
+        var cur = this.cristals[x, y];
         if (cur == null)
         {
             changed = this.AffectWeight(matches);
@@ -562,35 +562,35 @@ public class CristalManager : MonoBehaviour
 
     public void CollapseAll(List<int> rows = null, List<int> cols = null)
     {
-        Cristal go = null;
-        var coun = 0;
+        Cristal cristal = null;
+        var holes = 0;
         var h = this.cristals.GetLength(1);
         var w = this.cristals.GetLength(0);
-        for (int j = 0; j < w; j++)
+        for (int x = 0; x < w; x++)
         {
-            coun = 0;
-            for (int x = 0; x < h; x++)
+            holes = 0;
+            for (int y = 0; y < h; y++)
             {
-                go = this.cristals[j, x];
+                cristal = this.cristals[x, y];
 
-                if (go == null)
+                if (cristal == null)
                 {
-                    ++coun;
+                    ++holes;
                 }
                 else
                 {
-                    if (coun > 0)
+                    if (holes > 0)
                     {
-                        this.cristals[j, x] = null;
-                        this.cristals[j, x - coun] = go;
-                        go.Y = x - coun;
-                        StartCoroutine(go.FallFrom(coun));
+                        this.cristals[x, y] = null;
+                        this.cristals[x, y - holes] = cristal;
+                        cristal.Y = y - holes;
+                        StartCoroutine(cristal.FallFrom(holes));
                         SoundEffectsManager.Current().Play("cristal deplacement");
 
                         if (rows != null)
-                            rows.Add(go.Y);
+                            rows.Add(cristal.Y);
                         if (cols != null)
-                            cols.Add(go.X);
+                            cols.Add(cristal.X);
                     }
                 }
             }
@@ -629,17 +629,17 @@ public class CristalManager : MonoBehaviour
         }
     }
 
-    public virtual bool AreCristalSwitchable(Cristal g1, Cristal g2)
+    public virtual bool AreCristalSwitchable(Cristal cristal1, Cristal cristal2)
     {
-        if (g1 == null || g2 == null || g1 == g2 || g1.isBlocked > 0 || g2.isBlocked > 0)
+        if (cristal1 == null || cristal2 == null || cristal1 == cristal2 || cristal1.isBlocked > 0 || cristal2.isBlocked > 0)
         {
             return false;
         }
-        if (g1.X != g2.X && g1.Y != g2.Y)
+        if (cristal1.X != cristal2.X && cristal1.Y != cristal2.Y)
         {
             return false;
         }
-        return Math.Abs(g1.X - g2.X + g1.Y - g2.Y) == 1;
+        return Math.Abs(cristal1.X - cristal2.X + cristal1.Y - cristal2.Y) == 1;
     }
 
     public virtual void SwitchCristalsAndCheckMatches()

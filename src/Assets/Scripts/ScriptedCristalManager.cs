@@ -30,13 +30,13 @@ public class ScriptedCristalManager : CristalManager
         return base.SelectStartCristal(cristal);
     }
 
-    public override bool AreCristalSwitchable(Cristal g1, Cristal g2)
+    public override bool AreCristalSwitchable(Cristal cristal1, Cristal cristal2)
     {
-        if (expectedEndCristal != null && g1 != expectedEndCristal)
+        if (expectedEndCristal != null && cristal1 != expectedEndCristal)
         {
             return false;
         }
-        return base.AreCristalSwitchable(g1, g2);
+        return base.AreCristalSwitchable(cristal1, cristal2);
     }
 
     // 49 letters (r, g, b, y, p), one per cell, row by row from the bottom left

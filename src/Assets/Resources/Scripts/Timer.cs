@@ -51,10 +51,10 @@ public class Timer : MonoBehaviour
         currentTimeLeft = Mathf.Min(currentTimeLeft.GetValueOrDefault() + extraTime, currentMaxTime.GetValueOrDefault());
     }
 
-    public void Pause(bool p)
+    public void Pause(bool pause)
     {
         if (!(gameManager is NetworkGameManager))
-            paused = p;
+            paused = pause;
     }
 
     public void Free()
@@ -82,8 +82,8 @@ public class Timer : MonoBehaviour
         Vector3? inputPos = InputManager.GetButtonDownPosition();
         if (inputPos != null)
         {
-            Vector2 wp = Camera.main.ScreenToWorldPoint(inputPos.Value);
-            RaycastHit2D hit = Physics2D.Raycast(wp, Vector2.zero);
+            Vector2 worldPoint = Camera.main.ScreenToWorldPoint(inputPos.Value);
+            RaycastHit2D hit = Physics2D.Raycast(worldPoint, Vector2.zero);
             if (hit.collider != null && hit.collider.gameObject == gameObject)
             {
                 if (!GameObject.Find("Dynamic Canvas").transform.Find("Network Panel").gameObject.activeSelf) {
@@ -112,17 +112,17 @@ public class Timer : MonoBehaviour
         {
             player.enabled = enabled;
         }
-        foreach (CristalManager cristal in gameManager.GetComponentsInChildren<CristalManager>())
+        foreach (CristalManager cristalManager in gameManager.GetComponentsInChildren<CristalManager>())
         {
-            cristal.enabled = enabled;
-            if (enabled && cristal.PausedAction != null)
+            cristalManager.enabled = enabled;
+            if (enabled && cristalManager.PausedAction != null)
             {
-                cristal.PausedAction();
+                cristalManager.PausedAction();
             }
         }
-        foreach (HeroManager hero in gameManager.GetComponentsInChildren<HeroManager>())
+        foreach (HeroManager heroManager in gameManager.GetComponentsInChildren<HeroManager>())
         {
-            hero.enabled = enabled;
+            heroManager.enabled = enabled;
         }
         // Display instructions only if GameManager has been paused and instruction panel was enabled before.
         if (instructions != null)
