@@ -49,7 +49,7 @@ public class GameManager : MonoBehaviour {
 		
 		GameHistory.LastGame = new GameHistory();
 		
-		playerPerRound = 2;
+		playerPerRound = maxPlayerPerRound;
 		
 		GameState = GAME_STATE.Init;
 	}
@@ -268,7 +268,7 @@ public class GameManager : MonoBehaviour {
 	/// <param name="switchPlayers">If set to <c>true</c> switch players.</param>
 	protected void ReinitializeTurn (bool switchPlayers = true) {
         //Reset hero power for the new turn
-        playerPerRound = 2;
+        playerPerRound = maxPlayerPerRound;
         heroManager1.ResetHeroesPower();
 		heroManager2.ResetHeroesPower();
 		
@@ -412,10 +412,8 @@ public class GameManager : MonoBehaviour {
 	
 	
 	protected void DistributeXP(double totalXPWon) {
-		bool xpScrollForMyHero1 = true;
-		
 		//Highest level in the team
-		int totalLevel = PlayerInfo.PlayerData.TeamHeroes.Max(h => h.Level);
+		int highestLevel = PlayerInfo.PlayerData.TeamHeroes.Max(h => h.Level);
 		
 		//Total number of active Heroes
 		int nbHeroes = 0;
@@ -435,11 +433,11 @@ public class GameManager : MonoBehaviour {
 			}
 
 			//Compute XP Gain
-			double heroLevel = Mathf.Min(hero.Level+10, totalLevel);
-			double xpGain = totalXPWon*heroLevel/(4*totalLevel);
+			double heroLevel = Mathf.Min(hero.Level+10, highestLevel);
+			double xpGain = totalXPWon*heroLevel/(4*highestLevel);
 			
 			//Bonus if player have XP_Scroll_Item. Also, that item is now destroyed
-			if(PlayerInfo.PlayerData.SelectedItem?.PrefabName?.Contains("XPScrollItem") == xpScrollForMyHero1) {
+			if(PlayerInfo.PlayerData.SelectedItem?.PrefabName?.Contains("XPScrollItem") == true) {
 				if(PlayerInfo.PlayerData.SelectedItem.PrefabName.Contains("White") ||
 				   (PlayerInfo.PlayerData.SelectedItem.PrefabName.Contains("Red") && hero.CristalPrefabName.Contains("Red")) ||
 				   (PlayerInfo.PlayerData.SelectedItem.PrefabName.Contains("Blue") && hero.CristalPrefabName.Contains("Blue")) ||
@@ -453,8 +451,8 @@ public class GameManager : MonoBehaviour {
 			}
 
 			//Creating Prefab
-			Transform t = xpPanel.Find("Content").Find((nbHeroes++)+"");
-			GameObject xpGainPrefab = PrefabManager.Instantiate<GameObject>(string.Format("Prefabs/HeroesXP/{0}", hero.Name), t);
+			Transform xpSlot = xpPanel.Find("Content").Find((nbHeroes++)+"");
+			GameObject xpGainPrefab = PrefabManager.Instantiate<GameObject>(string.Format("Prefabs/HeroesXP/{0}", hero.Name), xpSlot);
 			xpGainPrefab.transform.localPosition = Vector3.zero;
 
 			//Animation XpGain
@@ -574,7 +572,7 @@ public class GameManager : MonoBehaviour {
 	
 	public GameObject infoPanel, victoryPanel;
 	
-	public System.Action PausedAction;
+	public Action PausedAction;
 	
 	private enum HERO_ACTION {
 		Damage,
