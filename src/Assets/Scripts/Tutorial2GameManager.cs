@@ -169,8 +169,7 @@ public class Tutorial2GameManager : ScriptedGameManager
                 }
                 if (Text.text == Translator.Get(prevInstruction.Text))
                 {
-                    var b = InputManager.GetButtonDownPosition();
-                    if (b != null)
+                    if (InputManager.GetButtonDownPosition() != null)
                         if (Text.isAllDisplayed)
                         {
                             step++;
@@ -345,7 +344,7 @@ public class Tutorial2GameManager : ScriptedGameManager
 
 	protected override void CalculateNextAttack(int i)
     {
-	    if (_allowedAttackByStep.TryGetValue(step, out var allowedI) && allowedI == i)
+	    if (_allowedAttackByStep.TryGetValue(step, out var allowedAttack) && allowedAttack == i)
 	    {
 	        base.CalculateNextAttack(i);
 	        return;
