@@ -116,25 +116,25 @@ public class ArcadeLevelManager : MonoBehaviour
         else if (PlayerInfo.PlayerData.ArcadeCurrentLevel <= 90)
         {
             heroes[0].Level =
-            heroes[2].Level = 10 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 10) / 2.0f));
+            heroes[2].Level = 10 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 10) / 2.0f));
 
             heroes[1].Level =
-            heroes[3].Level = 10 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 9) / 2.0f));
+            heroes[3].Level = 10 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 9) / 2.0f));
         }
         else if (PlayerInfo.PlayerData.ArcadeCurrentLevel <= 290)
         {
-            heroes[0].Level = 50 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 90) / 4.0f));
-            heroes[1].Level = 50 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 89) / 4.0f));
-            heroes[2].Level = 50 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 88) / 4.0f));
-            heroes[3].Level = 50 + (int)(System.Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 87) / 4.0f));
+            heroes[0].Level = 50 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 90) / 4.0f));
+            heroes[1].Level = 50 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 89) / 4.0f));
+            heroes[2].Level = 50 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 88) / 4.0f));
+            heroes[3].Level = 50 + (int)(Math.Floor((PlayerInfo.PlayerData.ArcadeCurrentLevel - 87) / 4.0f));
         }
         else
         {
-            var temp = PlayerInfo.PlayerData.ArcadeCurrentLevel - 290;
-            heroes[0].Level = 100 + (int)(System.Math.Floor((temp) / 20.0f));
-            heroes[1].Level = 100 + (int)(System.Math.Floor((temp) / 20.0f));
-            heroes[2].Level = 100 + (int)(System.Math.Floor((temp) / 20.0f));
-            heroes[3].Level = 100 + (int)(System.Math.Floor((temp) / 20.0f));
+            var levelsAbove290 = PlayerInfo.PlayerData.ArcadeCurrentLevel - 290;
+            heroes[0].Level = 100 + (int)(Math.Floor((levelsAbove290) / 20.0f));
+            heroes[1].Level = 100 + (int)(Math.Floor((levelsAbove290) / 20.0f));
+            heroes[2].Level = 100 + (int)(Math.Floor((levelsAbove290) / 20.0f));
+            heroes[3].Level = 100 + (int)(Math.Floor((levelsAbove290) / 20.0f));
         }
     }
 }
