@@ -40,26 +40,26 @@ public class AIPlayer : Player
         {
             aiLevel = AIManager.level;
 
-            string aiDifficuly = string.Empty;
+            string aiDifficulty = string.Empty;
 
             switch (aiLevel)
             {
                 case AI_LEVEL.Easy:
-                    aiDifficuly = Translator.Get("[Easy]");
+                    aiDifficulty = Translator.Get("[Easy]");
                     break;
                 case AI_LEVEL.Medium:
                 case AI_LEVEL.Hard:
-                    aiDifficuly = Translator.Get("[Medium]");
+                    aiDifficulty = Translator.Get("[Medium]");
                     break;
                 case AI_LEVEL.VeryHard:
                 case AI_LEVEL.Divine:
-                    aiDifficuly = Translator.Get("[Hard]");
+                    aiDifficulty = Translator.Get("[Hard]");
                     break;
                 default:
                     break;
             }
 
-            SetName(aiDifficuly);
+            SetName(aiDifficulty);
         }
 
         base.Start();
@@ -174,9 +174,9 @@ public class AIPlayer : Player
 
             selectedHeroes[i] = hero.Clone();
 
-            int levels = PlayerInfo.PlayerData.TeamHeroes[i].NewTalents.Sum();
+            int talentPoints = PlayerInfo.PlayerData.TeamHeroes[i].NewTalents.Sum();
 
-            selectedHeroes[i].Level = levels * 20;
+            selectedHeroes[i].Level = talentPoints * 20;
         }
 
         // Arcade: calculate hero levels

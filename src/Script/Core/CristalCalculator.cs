@@ -156,10 +156,10 @@ public class CristalCalculator
 
         ResetWeight();
 
-        bool row = CalculateVerticalWeight();
-        bool col = CalculateHorizontalWeight();
+        bool vertical = CalculateVerticalWeight();
+        bool horizontal = CalculateHorizontalWeight();
 
-        if (row || col)
+        if (vertical || horizontal)
         {
             for (int i = 0; i < 7; i++)
             {
@@ -257,22 +257,22 @@ public class CristalCalculator
     private bool CheckMatch(int i, int j, List<VCristal> matches)
     {
         bool affected = false;
-        var match = Cristals[i, j];
+        var cristal = Cristals[i, j];
 
-        if (match == null)
+        if (cristal == null)
         {
             affected = AffectWeight(matches);
             matches.Clear();
         }
-        else if (!matches.Any() || (match.Type != GameManager.TYPE.None && match.Type == matches.First().Type))
+        else if (!matches.Any() || (cristal.Type != GameManager.TYPE.None && cristal.Type == matches.First().Type))
         {
-            matches.Add(match);
+            matches.Add(cristal);
         }
         else
         {
             affected = AffectWeight(matches);
             matches.Clear();
-            matches.Add(match);
+            matches.Add(cristal);
         }
 
         return affected;
@@ -289,9 +289,9 @@ public class CristalCalculator
 
             affected = true;
     
-            foreach (var item in matchList)
+            foreach (var cristal in matchList)
             {
-                item.weight = Math.Max(0, item.weight - 1) + count + (isUpgraded ? 1 : 0) - (isDowngraded ? 1 : 0);
+                cristal.weight = Math.Max(0, cristal.weight - 1) + count + (isUpgraded ? 1 : 0) - (isDowngraded ? 1 : 0);
             }
         }
 

@@ -438,8 +438,8 @@ public class SimulatedPlayer : Player
 		    _chooseBest =
 			    calculators =>
 			    {
-				    var maxSpe = calculators.Max(x => x.SpecialPoints);
-				    calculators = calculators.Where(c => c.SpecialPoints == maxSpe).ToList();
+				    var maxSpecialPoints = calculators.Max(x => x.SpecialPoints);
+				    calculators = calculators.Where(c => c.SpecialPoints == maxSpecialPoints).ToList();
 				    if (calculators.Any(c => c.PrevCalculator == null))
 						calculators = calculators.Where(c => c.PrevCalculator == null).ToList();
 					
@@ -484,8 +484,8 @@ public class SimulatedPlayer : Player
 		    _chooseBest =
 			    calculators =>
 			    {
-				    var maxSpe = calculators.Max(x => x.SpecialPoints);
-				    calculators = calculators.Where(c => c.SpecialPoints == maxSpe).ToList();
+				    var maxSpecialPoints = calculators.Max(x => x.SpecialPoints);
+				    calculators = calculators.Where(c => c.SpecialPoints == maxSpecialPoints).ToList();
 				    if (calculators.Any(c => c.PrevCalculator == null))
 					    calculators = calculators.Where(c => c.PrevCalculator == null).ToList();
 					

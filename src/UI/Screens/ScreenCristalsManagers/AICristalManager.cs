@@ -238,9 +238,9 @@ public class AICristalManager : CristalManager {
 
 		tempMoves = new List<MoveList>();
 		moves = new List<MoveList>();
-		MoveList firstHero = new MoveList(movesCount, cristals, GetComponentInParent<Player>().GetComponentsInChildren<Hero>());
+		MoveList firstMoveList = new MoveList(movesCount, cristals, GetComponentInParent<Player>().GetComponentsInChildren<Hero>());
 		readyForNextCalc = null;
-		StartCoroutine(WaitForCalculation(firstHero));
+		StartCoroutine(WaitForCalculation(firstMoveList));
 	}
 
 	private int GetDivineMaxMoves() {
@@ -260,12 +260,12 @@ public class AICristalManager : CristalManager {
 		return 1;
 	}
 
-	private IEnumerator WaitForCalculation(MoveList firstMovelist) {
+	private IEnumerator WaitForCalculation(MoveList firstMoveList) {
 		if (GameObject.Find("CristalEnergy(Clone)") != null && player.state == Player.STATE.Ready) {
 			yield return new WaitForSeconds(0.5f);
-			StartCoroutine(WaitForCalculation(firstMovelist));
+			StartCoroutine(WaitForCalculation(firstMoveList));
 		} else {
-			Calculate(firstMovelist);
+			Calculate(firstMoveList);
 			readyForNextCalc = true;
 		}
 	}
@@ -296,8 +296,8 @@ public class AICristalManager : CristalManager {
 			}
 
 			moves = moves.OrderByDescending(m => m.TotalSpecials).ThenBy(m => m.moves.Count).ThenByDescending(m => m.TotalPower).Take(Math.Min(bestOfMoves, moves.Count)).ToList();
-			var ranMove = moves[GameManager.Random.Next(0, moves.Count)];
-			NextMove = ranMove.moves[0];
+			var randomMove = moves[GameManager.Random.Next(0, moves.Count)];
+			NextMove = randomMove.moves[0];
 		} else {
 			readyForNextCalc = true;
 		}
@@ -373,10 +373,10 @@ public class AICristalManager : CristalManager {
 		}
 
 		AffectHorizontalWeight(rows, vCristals);
-		AffecVerticalWeight(cols, vCristals);
+		AffectVerticalWeight(cols, vCristals);
 	}
 
-	private void AffecVerticalWeight(IEnumerable<int> cols, VirtualCristal[,] vCristals) {
+	private void AffectVerticalWeight(IEnumerable<int> cols, VirtualCristal[,] vCristals) {
 		if (cols == null || !cols.Any()) {
 			var colList = new List<int>();
 			for (int i = 0; i < cristals.GetLength(0); ++i) {
@@ -500,9 +500,9 @@ public class AICristalManager : CristalManager {
 	}
 
 	private MoveList AffectHeroHealth(MoveList move) {
-		Hero[] heros = GetComponentInParent<Player>().GetComponentsInChildren<Hero>();
+		Hero[] heroes = GetComponentInParent<Player>().GetComponentsInChildren<Hero>();
 		foreach (VirtualHero vHero in move.heroes) {
-			if (!heros.Any(h => h.Type == vHero.Type && h.Health > 0)) {
+			if (!heroes.Any(h => h.Type == vHero.Type && h.Health > 0)) {
 				vHero.SpecialPoints = 0;
 			}
 		}

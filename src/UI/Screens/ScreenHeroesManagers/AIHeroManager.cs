@@ -10,15 +10,15 @@ public class AIHeroManager : HeroManager {
 	}
 
 	public bool IsHeroMoveWorthIt() {
-		Hero[] rawHeroes = GetOpponent().Getheroes().OrderBy(h => h.Line).ToArray();
-		Hero[] rawTeam = Getheroes().OrderBy(h => h.Line).ToArray();
+		Hero[] opponentHeroes = GetOpponent().Getheroes().OrderBy(h => h.Line).ToArray();
+		Hero[] teamHeroes = Getheroes().OrderBy(h => h.Line).ToArray();
 
 		int? l1 = null;
 		int? l2 = null;
-		Score maxScore = CalculateScore(rawTeam, rawHeroes);
-		for (int i = 0; i < rawTeam.Length - 1; ++i) {
-			for (int j = i + 1; j < rawTeam.Length; ++j) {
-				Score newScore = CalculateScore(rawTeam, rawHeroes, i, j);
+		Score maxScore = CalculateScore(teamHeroes, opponentHeroes);
+		for (int i = 0; i < teamHeroes.Length - 1; ++i) {
+			for (int j = i + 1; j < teamHeroes.Length; ++j) {
+				Score newScore = CalculateScore(teamHeroes, opponentHeroes, i, j);
 				if (newScore != null && newScore.GreaterThan(maxScore)) {
 					l1 = i;
 					l2 = j;
@@ -48,7 +48,7 @@ public class AIHeroManager : HeroManager {
 	}
 
 	private Score CalculateScore(Hero[] team, Hero[] opponent, int? l1 = null, int? l2 = null) {
-		float heroHealth = opponent[0].GetComponentInParent<Player>().currentHealth;
+		float opponentHealth = opponent[0].GetComponentInParent<Player>().currentHealth;
 		float teamHealth = team[0].GetComponentInParent<Player>().currentHealth;
 		Score score = new Score();
 
@@ -74,8 +74,8 @@ public class AIHeroManager : HeroManager {
 				score.Lines++;
 
 				if (enemyHero.Health <= 0) {
-					heroHealth -= delta;
-					if (heroHealth <= 0) {
+					opponentHealth -= delta;
+					if (opponentHealth <= 0) {
 						score.Victory = true;
 						break;
 					}
