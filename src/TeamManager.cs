@@ -28,18 +28,18 @@ public class TeamManager : MonoBehaviour
 
             if (hit.collider != null)
             {
-                Transform transform = hit.collider.transform;
-                if (transform != null && placeHolders.Contains(transform))
+                Transform placeHolder = hit.collider.transform;
+                if (placeHolder != null && placeHolders.Contains(placeHolder))
                 {
-                    SearchForHero(transform);
+                    SearchForHero(placeHolder);
                 }
             }
         }
     }
-    void SearchForHero(Transform transform)
+    void SearchForHero(Transform placeHolder)
     {
         placeHolders[selectedIndex].Find("Frame").Find("Light").gameObject.SetActive(false);
-        selectedIndex = placeHolders.Select((t, i) => new {index = i, transform = t}).First(x => x.transform == transform).index;
+        selectedIndex = placeHolders.Select((t, i) => new {index = i, transform = t}).First(x => x.transform == placeHolder).index;
         heroScroller.SelectHero(heroes[selectedIndex].Id);
         heroScroller.transform.Find("Content").gameObject.SetActive(true);
         placeHolders[selectedIndex].Find("Frame").Find("Light").gameObject.SetActive(true);

@@ -85,8 +85,8 @@ public class HeroManager : MonoBehaviour
     {
         if (selectedHeroes != null)
         {
-            var ts = GetheroesTransforms();
-            var hs = Getheroes();
+            var transforms = GetheroesTransforms();
+            var heroes = Getheroes();
 
             teamData = new HeroData[4];
 
@@ -104,13 +104,13 @@ public class HeroManager : MonoBehaviour
                 heroObj.NewTalents = selectedHeroes[i].NewTalents;
                 heroObj.Level = selectedHeroes[i].Level;
                 heroObj.transform.parent = gameObject.transform;
-                heroObj.transform.position = ts[i].position;
-                heroObj.transform.localRotation = ts[i].localRotation;
+                heroObj.transform.position = transforms[i].position;
+                heroObj.transform.localRotation = transforms[i].localRotation;
                 heroObj.Type = GetTypeFromCristalPrefab(selectedHeroes[i].CristalPrefabName);
                 heroObj.Line = i;
-                Destroy(ts[i].gameObject);
-                hs[i] = heroObj;
-                ts[i] = heroObj.transform;
+                Destroy(transforms[i].gameObject);
+                heroes[i] = heroObj;
+                transforms[i] = heroObj.transform;
                 teamData[i] = selectedHeroes[i].Clone();
             }
         }
@@ -156,9 +156,9 @@ public class HeroManager : MonoBehaviour
                 {
                     if (damage > 0)
                     {
-                        var g = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
-                        g.transform.position = hero.transform.position;
-                        Destroy(g, 0.533f);
+                        var explosion = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
+                        explosion.transform.position = hero.transform.position;
+                        Destroy(explosion, 0.533f);
                     }
 
                     hero.AddPower(power, health, damage);
@@ -177,9 +177,9 @@ public class HeroManager : MonoBehaviour
             {
                 if (damage > 0)
                 {
-                    var g = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
-                    g.transform.position = randomHero.transform.position;
-                    Destroy(g, 0.533f);
+                    var explosion = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
+                    explosion.transform.position = randomHero.transform.position;
+                    Destroy(explosion, 0.533f);
                 }
 
                 randomHero.AddPower(power, health, damage);

@@ -216,10 +216,10 @@ public class Player : MonoBehaviour
         if (itemName != null)
         {
             HasItem = true;
-            var item = GameObject.Find("Static Canvas").transform.Find(name + "Item");
+            var itemSlot = GameObject.Find("Static Canvas").transform.Find(name + "Item");
             _item = gameObject.AddComponent(Type.GetType(itemName)) as PlayerItem;
-            item.gameObject.SetActive(true);
-            var g = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, item);
+            itemSlot.gameObject.SetActive(true);
+            var g = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, itemSlot);
             _item.Image = g;
         }
     }
@@ -258,10 +258,10 @@ public class Player : MonoBehaviour
         lifeManager.value = currentHealth;
     }
 
-    public void Heal(float n, bool displayEffect = false)
+    public void Heal(float amount, bool displayEffect = false)
     {
-        n = Math.Min(maxHealth - currentHealth, n);
-        currentHealth += n;
+        amount = Math.Min(maxHealth - currentHealth, amount);
+        currentHealth += amount;
         Action callback = () =>
         {
             var plus = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/HealText");
@@ -271,7 +271,7 @@ public class Player : MonoBehaviour
                 plus.transform.position = transform.Find("Dragon").position + 4 * Vector3.up;
             foreach (var tm in plus.GetComponentsInChildren<TextMesh>())
             {
-                tm.text = "+" + n;
+                tm.text = "+" + amount;
             }
             plus.GetComponent<MoveManager>().Move(plus.transform.position + (1.5f * Vector3.up), () => Destroy(plus));
             lifeManager.value = currentHealth;
@@ -286,9 +286,9 @@ public class Player : MonoBehaviour
         }
     }
 
-    public void AddPower(float n)
+    public void AddPower(float amount)
     {
-        currentPower = Math.Max(0, Math.Min(currentPower + n, maxPower));
+        currentPower = Math.Max(0, Math.Min(currentPower + amount, maxPower));
         UpdatePowerIcon();
     }
 

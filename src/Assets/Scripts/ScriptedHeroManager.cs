@@ -11,15 +11,15 @@ public class ScriptedHeroManager : HeroManager
 
     public override void InitializeHeroes(ref HeroData[] selectedHeroes)
     {
-        var secondPlayer1 = AIManager.TutorialLevel == 2 && player.name == "Player1";
-        var ids = player.name == "Player2" ? new[] { 1, 2, 5, 4 } : secondPlayer1 ? new[] { 1, 3, 5, 4 } : new[] { 1, 2, 3, 4 };
+        var tutorial2Player1 = AIManager.TutorialLevel == 2 && player.name == "Player1";
+        var ids = player.name == "Player2" ? new[] { 1, 2, 5, 4 } : tutorial2Player1 ? new[] { 1, 3, 5, 4 } : new[] { 1, 2, 3, 4 };
         var levels = selectedHeroes.Select(h => h.Level).ToArray();
         selectedHeroes = ids.Select(id => PlayerInfo.PlayerData.AllHeroes.First(h => h.Id == id).Clone()).ToArray();
         for (int i = 0; i < levels.Length; i++)
         {
             selectedHeroes[i].Level = levels[i];
         }
-        if (secondPlayer1)
+        if (tutorial2Player1)
         {
             selectedHeroes[1].StartingHealth = 0;
         }
