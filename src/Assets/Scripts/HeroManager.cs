@@ -151,8 +151,7 @@ public class HeroManager : MonoBehaviour
             if (hero.Type == type && !(hero.Health <= 0 && !hero.cristalProcs.Any(p => p.Name == "MistriBlueDrone" && p.Debuff > 0)))
             {
                 foundHero = true;
-                var cristal = cristalEnergy;
-                cristal.MoveTo(hero.gameObject, () =>
+                cristalEnergy.MoveTo(hero.gameObject, () =>
                 {
                     if (damage > 0)
                     {
@@ -172,8 +171,7 @@ public class HeroManager : MonoBehaviour
         if (!foundHero)
         {
             var randomHero = GetRandomAliveHero();
-            var cristal = cristalEnergy;
-            cristal.MoveTo(randomHero.gameObject, () =>
+            cristalEnergy.MoveTo(randomHero.gameObject, () =>
             {
                 if (damage > 0)
                 {
@@ -253,8 +251,7 @@ public class HeroManager : MonoBehaviour
 
     public void SelectTargetHero(Vector3 position)
     {
-        var p = Camera.main.ScreenToWorldPoint(position);
-        var hit = Physics2D.Raycast(p, Vector2.zero);
+        var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(position), Vector2.zero);
         if (hit.collider != null)
         {
             var potentialNewEndHero = hit.collider.gameObject.GetComponentInParent<Hero>();
@@ -281,8 +278,7 @@ public class HeroManager : MonoBehaviour
 
     public virtual void SelectTargetHero(int i)
     {
-        var hero = Getheroes()[i];
-        SelectTargetHero(hero);
+        SelectTargetHero(Getheroes()[i]);
     }
 
     protected virtual void SelectTargetHero(Hero hero)

@@ -219,8 +219,7 @@ public class Player : MonoBehaviour
             var itemSlot = GameObject.Find("Static Canvas").transform.Find(name + "Item");
             _item = gameObject.AddComponent(Type.GetType(itemName)) as PlayerItem;
             itemSlot.gameObject.SetActive(true);
-            var g = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, itemSlot);
-            _item.Image = g;
+            _item.Image = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, itemSlot);
         }
     }
 
@@ -241,8 +240,7 @@ public class Player : MonoBehaviour
         else
         {
             SoundEffectsManager.Current().Play("dragon degats");
-            var d = transform.Find("Dragon");
-            d?.GetComponentInChildren<Animator>()?.SetTrigger(_damagedHash);
+            transform.Find("Dragon")?.GetComponentInChildren<Animator>()?.SetTrigger(_damagedHash);
         }
         currentHealth = Math.Max(currentHealth - amount, 0);
         var dtext = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/DamageText");
