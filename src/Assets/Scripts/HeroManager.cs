@@ -85,8 +85,8 @@ public class HeroManager : MonoBehaviour
     {
         if (selectedHeroes != null)
         {
-            var ts = GetheroesTransforms();
-            var hs = Getheroes();
+            var transforms = GetheroesTransforms();
+            var heroes = Getheroes();
 
             teamData = new HeroData[4];
 
@@ -104,13 +104,13 @@ public class HeroManager : MonoBehaviour
                 heroObj.NewTalents = selectedHeroes[i].NewTalents;
                 heroObj.Level = selectedHeroes[i].Level;
                 heroObj.transform.parent = gameObject.transform;
-                heroObj.transform.position = ts[i].position;
-                heroObj.transform.localRotation = ts[i].localRotation;
+                heroObj.transform.position = transforms[i].position;
+                heroObj.transform.localRotation = transforms[i].localRotation;
                 heroObj.Type = GetTypeFromCristalPrefab(selectedHeroes[i].CristalPrefabName);
                 heroObj.Line = i;
-                Destroy(ts[i].gameObject);
-                hs[i] = heroObj;
-                ts[i] = heroObj.transform;
+                Destroy(transforms[i].gameObject);
+                heroes[i] = heroObj;
+                transforms[i] = heroObj.transform;
                 teamData[i] = selectedHeroes[i].Clone();
             }
         }
@@ -151,14 +151,13 @@ public class HeroManager : MonoBehaviour
             if (hero.Type == type && !(hero.Health <= 0 && !hero.cristalProcs.Any(p => p.Name == "MistriBlueDrone" && p.Debuff > 0)))
             {
                 foundHero = true;
-                var cristal = cristalEnergy;
-                cristal.MoveTo(hero.gameObject, () =>
+                cristalEnergy.MoveTo(hero.gameObject, () =>
                 {
                     if (damage > 0)
                     {
-                        var g = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
-                        g.transform.position = hero.transform.position;
-                        Destroy(g, 0.533f);
+                        var explosion = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
+                        explosion.transform.position = hero.transform.position;
+                        Destroy(explosion, 0.533f);
                     }
 
                     hero.AddPower(power, health, damage);
@@ -172,14 +171,13 @@ public class HeroManager : MonoBehaviour
         if (!foundHero)
         {
             var randomHero = GetRandomAliveHero();
-            var cristal = cristalEnergy;
-            cristal.MoveTo(randomHero.gameObject, () =>
+            cristalEnergy.MoveTo(randomHero.gameObject, () =>
             {
                 if (damage > 0)
                 {
-                    var g = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
-                    g.transform.position = randomHero.transform.position;
-                    Destroy(g, 0.533f);
+                    var explosion = PrefabManager.Instantiate<GameObject>("Prefabs/Effects/Explosion3");
+                    explosion.transform.position = randomHero.transform.position;
+                    Destroy(explosion, 0.533f);
                 }
 
                 randomHero.AddPower(power, health, damage);
@@ -253,8 +251,7 @@ public class HeroManager : MonoBehaviour
 
     public void SelectTargetHero(Vector3 position)
     {
-        var p = Camera.main.ScreenToWorldPoint(position);
-        var hit = Physics2D.Raycast(p, Vector2.zero);
+        var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(position), Vector2.zero);
         if (hit.collider != null)
         {
             var potentialNewEndHero = hit.collider.gameObject.GetComponentInParent<Hero>();
@@ -281,8 +278,7 @@ public class HeroManager : MonoBehaviour
 
     public virtual void SelectTargetHero(int i)
     {
-        var hero = Getheroes()[i];
-        SelectTargetHero(hero);
+        SelectTargetHero(Getheroes()[i]);
     }
 
     protected virtual void SelectTargetHero(Hero hero)

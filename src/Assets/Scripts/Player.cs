@@ -216,11 +216,10 @@ public class Player : MonoBehaviour
         if (itemName != null)
         {
             HasItem = true;
-            var item = GameObject.Find("Static Canvas").transform.Find(name + "Item");
+            var itemSlot = GameObject.Find("Static Canvas").transform.Find(name + "Item");
             _item = gameObject.AddComponent(Type.GetType(itemName)) as PlayerItem;
-            item.gameObject.SetActive(true);
-            var g = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, item);
-            _item.Image = g;
+            itemSlot.gameObject.SetActive(true);
+            _item.Image = PrefabManager.Instantiate<GameObject>("Prefabs/Items/" + itemName, itemSlot);
         }
     }
 
@@ -241,8 +240,7 @@ public class Player : MonoBehaviour
         else
         {
             SoundEffectsManager.Current().Play("dragon degats");
-            var d = transform.Find("Dragon");
-            d?.GetComponentInChildren<Animator>()?.SetTrigger(_damagedHash);
+            transform.Find("Dragon")?.GetComponentInChildren<Animator>()?.SetTrigger(_damagedHash);
         }
         currentHealth = Math.Max(currentHealth - amount, 0);
         var dtext = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/DamageText");
@@ -258,10 +256,10 @@ public class Player : MonoBehaviour
         lifeManager.value = currentHealth;
     }
 
-    public void Heal(float n, bool displayEffect = false)
+    public void Heal(float amount, bool displayEffect = false)
     {
-        n = Math.Min(maxHealth - currentHealth, n);
-        currentHealth += n;
+        amount = Math.Min(maxHealth - currentHealth, amount);
+        currentHealth += amount;
         Action callback = () =>
         {
             var plus = PrefabManager.Instantiate<GameObject>("Prefabs/Heroes/HealText");
@@ -271,7 +269,7 @@ public class Player : MonoBehaviour
                 plus.transform.position = transform.Find("Dragon").position + 4 * Vector3.up;
             foreach (var tm in plus.GetComponentsInChildren<TextMesh>())
             {
-                tm.text = "+" + n;
+                tm.text = "+" + amount;
             }
             plus.GetComponent<MoveManager>().Move(plus.transform.position + (1.5f * Vector3.up), () => Destroy(plus));
             lifeManager.value = currentHealth;
@@ -286,9 +284,9 @@ public class Player : MonoBehaviour
         }
     }
 
-    public void AddPower(float n)
+    public void AddPower(float amount)
     {
-        currentPower = Math.Max(0, Math.Min(currentPower + n, maxPower));
+        currentPower = Math.Max(0, Math.Min(currentPower + amount, maxPower));
         UpdatePowerIcon();
     }
 
